@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Dummy : BaseUnit
+{
+    internal override void SignalToAttack()
+    {
+    }
+}

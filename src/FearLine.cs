@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FearLine : BaseUnit
+{
+    internal override void SignalToAttack()
+    {
+        OnBeginAttacking();
+    }
+}

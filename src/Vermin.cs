@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class Vermin : BaseUnit
+{
+    internal override void SignalToAttack()
+    {
+        BaseUnit[] mates = FlockUnit.GetFlockMates();
+        
+        int units = mates.Length;
+        int unitsReady = 0;
+        for (int i = 0; i < units; ++i)
+        {
+            if (mates[i].CanAttack() || Player.player.GetCurrentAttackTarget() == mates[i])
+            {
+                ++unitsReady;
+            }
+        }
+
+        if (unitsReady == units) 
+        {
+            for (int i = 0; i < units; ++i)
+            {
+                mates[i].OnBeginAttacking();
+            }
+        }
+    }
+
+    public override bool CanAttack()
+    {
+        return base.CanAttack() && (FlockUnit.MyFlock == null || (FlockUnit.MyFlock != null && FlockUnit.MyFlock.IsInRangeOfFlockSlot(FlockUnit)));
+    }
+
+    internal override void OnHurt(DamagePayload damage)
+    {
+        int realDam = damage.GetDamage(health);
+        if (realDam < 0)
+        {
+            health.health = 0;
+            OnDied(damage);
+        }
+        else
+        {
+            base.OnHurt(damage);
+        }
+    }
+}
