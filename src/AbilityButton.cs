@@ -217,7 +217,7 @@ public class AbilityButton : Button
     {
         _scoreToReArm = ScoreToReArm;         
         StopAllCoroutines();
-        if(ArenaController.Instance.CurrentLevel == ArenaController.ArenaNumber.Level1)
+        if(ArenaController.Instance.CurrentLevel == ArenaController.ArenaNumber.TutorialLevel)
         {            
             HideOffScreen(); 
         }

@@ -5,7 +5,6 @@
  * spawn only in play mode.
  */
 using UnityEngine;
-using UOS;
 
 public class AnimTriggerEffectUtils : MonoBehaviour {
 

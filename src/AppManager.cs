@@ -46,6 +46,7 @@ public class AppManager : MonoBehaviour
 		gameObject.AddComponent<TextModel>();
 		gameObject.AddComponent<ProgressModel>();
 		gameObject.AddComponent<NetworkModel>();
+		gameObject.AddComponent<OmnitureObtaLin>();
 	}
 	
 

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Core.Easing;
 
 /// <summary>
 /// Used for all non-first attacks, like punch swing backs or an upswing in flipping combo

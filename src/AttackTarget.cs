@@ -1,7 +1,4 @@
 using UnityEngine;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Core.Easing;
 
 [RequireComponent(typeof(DamagePayload))]
 //where damage is delivered
@@ -61,7 +58,7 @@ public class AttackTarget : BaseMove {
 		TokenDisappearAnim();
 		
 		//Hit Freeze
-		SlowMo.Slow( 1, 0);
+		SlowMo.Slow( 1, 0, false);
 		
 		
 		//Invalid move if dead
@@ -141,7 +138,7 @@ public class AttackTarget : BaseMove {
 		if ( target != null && target.health.CanBeHurt() ) {
 			Messenger<CombatEvents,BaseUnit>.postMessage( CombatEvents.OnPlayerHitEnemy, target );
 			if ( Player.player.CanPunchSlowdown() ) {
-				SlowMo.Slow( 0.05f, Player.player.GetComboDiminishingReturns()*damage.GetSlowMoDuration() );
+				SlowMo.Slow( 0.05f, Player.player.GetComboDiminishingReturns()*damage.GetSlowMoDuration(), false );
 			}
 			
 			Vector3 attackPerformedOnPosition = target.Model.transform.position.FlatY();

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Core.Easing;
 
 public class BaseMove : MonoBehaviour {
 

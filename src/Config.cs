@@ -27,7 +27,7 @@ public static class Config
 	public const string HOST_MOBILE = "mobile.app.";
 
 	public const string HOST_LIVE = "www.game-live.example";
-	public const string SERVER_URL_LIVE = "http://www.game-live.example/clearsight/backend";
+	public const string SERVER_URL_LIVE = "http://www.game-live.example/clearsight/backend/";
 
 	public const string HOST_STAGE = "stage.studio.example";
 	public const string SERVER_URL_STAGE = "http://stage.studio.example/game2/backend/";
@@ -42,7 +42,17 @@ public static class Config
 	//----------------------------------------------------------------------------------------------------------------
 	// Public properties
 	//----------------------------------------------------------------------------------------------------------------
-	public static string serverURL { get; private set; }
+	public static string serverURL
+	{
+		get
+		{
+			string site = Application.dataPath;
+			if ( site.Contains( HOST_LIVE ) ) return SERVER_URL_LIVE;
+			if ( site.Contains( HOST_STAGE ) ) return SERVER_URL_STAGE;
+			if ( site.Contains( HOST_LOCAL ) ) return SERVER_URL_LOCAL;
+			return System.Environment.GetEnvironmentVariable( "GAME_SERVER_URL" );
+		}
+	}
 	public static bool onSite { get; set; }
 
 

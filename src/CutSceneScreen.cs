@@ -76,7 +76,7 @@ public class CutSceneScreen : AbstractScreen
 			cameraAnimToUse = "CutSceneCameraTutorialIntro";
 			characterAnimToUse = "CutSceneCharactersLoop";
 			
-			if(ArenaController.Instance.CurrentLevel == ArenaController.ArenaNumber.Arena0)
+			if(ArenaController.Instance.CurrentLevel == ArenaController.ArenaNumber.TutorialLevel)
 			{
 				currLevelTextPages = TextModel.Instance.GetIntroCopy();
 			}

@@ -213,14 +213,14 @@ public class GamePlayCamera : MonoBehaviour {
 
             string clearSightQuickTip = string.Empty;
             enemyName = TextModel.Instance.GetEnemyName(enemyType);
-            clearSightQuickTip = TextModel.Instance.GetQuickTipForEnemy(enemyType).LineBreaks();
+            clearSightQuickTip = TextModel.Instance.GetQuickTipForEnemy(enemyType).LineBreaks(50);
             // sometimes we'll clear all the guys immediately... super hack
             if (!noveuaBaddy.IsDead() && enemyType != MobDirector.EnemyType.FearLine)
             {
                 yield return new WaitForSeconds(.5f);
                 state = CameraState.Idle;
 				
-				SlowMo.Slow(.05f, 2.5f);
+				SlowMo.Slow(.05f, 2.5f, true);
 
                 Vector3 camOrigin = noveuaBaddy.Model.transform.position.FlatY();
 
@@ -335,7 +335,7 @@ public class GamePlayCamera : MonoBehaviour {
 	IEnumerator PeekAtPosition(Vector3 peekTarget)
 	{
 		state = CameraState.Idle;
-		SlowMo.Slow(.25f, 1.3f);
+		SlowMo.Slow(.25f, 1.3f, true);
 		Vector3 deltaFromPlayer = peekTarget.FlatY() - Player.player.transform.position.FlatY();
 		Vector3 crossDir = Vector3.Cross(deltaFromPlayer, Vector3.up);
 		Vector3 deltaToCameraFromPlayer = (transform.position - Player.player.transform.position).FlatY();
@@ -365,7 +365,7 @@ public class GamePlayCamera : MonoBehaviour {
         Vector3 targetPosition = (camOrigin + snapZoomPos.normalized * snapZoomPos.magnitude).FlatY() + Vector3.up * 3f;
         Quaternion targetRotation = Quaternion.LookRotation(camOrigin + Vector3.up * .25f - targetPosition, Random.onUnitSphere * .5f + Vector3.up * 1.5f);
 
-        SlowMo.Slow(.1f, 3f);
+        SlowMo.Slow(.1f, 3f, true);
         gameObject.MoveTo(targetPosition, .75f);
         gameObject.RotateTo(targetRotation.eulerAngles, .75f);
 

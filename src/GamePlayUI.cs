@@ -165,7 +165,7 @@ public class GamePlayUI : MonoBehaviour {
 		
 		iTween.MoveTo(pause.gameObject, iTween.Hash("time", tweenTime, "delay", tweenDelay, "isLocal", true, "position", defaultPositions[pause], "easeType" , iTween.EaseType.easeInOutCubic));
 
-		if(currentLevel == ArenaController.ArenaNumber.FirstArena) {
+		if(currentLevel == ArenaController.ArenaNumber.TutorialLevel) {
 			ShowTutorialUI();
 		} else {
 			ShowGameplayUI();

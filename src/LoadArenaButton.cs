@@ -3,7 +3,6 @@
  * reached that arena, and hides all its child renderers otherwise.
  */
 using UnityEngine;
-using UOS;
 
 public class LoadArenaButton : SpriteButton {
 	

@@ -197,9 +197,9 @@ public class Player : Pawn
         this.transform.position = this.initialPosition + Vector3.up * 50f;
         this.transform.rotation = this.initialRotation;
 
-        iTween.MoveTo(this.gameObject, initialPosition, 1.5f, dropinDelay, iTween.EaseType.easeOutBounce);
+        this.gameObject.MoveTo(initialPosition, 1.5f, dropinDelay, iTween.EaseType.easeOutBounce);
 
-        iTween.RotateBy(this.Model.gameObject, Random.onUnitSphere, 1.5f, dropinDelay, iTween.EaseType.easeOutBounce);
+        this.Model.gameObject.RotateBy(Random.onUnitSphere, 1.5f, dropinDelay, iTween.EaseType.easeOutBounce);
         HidePlayerModel();
 
         InvokeManager.Add(this.ShowPlayerModel, dropinDelay);
@@ -829,7 +829,7 @@ public class Player : Pawn
             this.Puff();
             this.RhinoStateModel.enabled = true;
             this.RhinoStateModel.transform.localScale = Vector3.one * 1.75f;
-            iTween.ScaleFrom(this.RhinoStateModel.gameObject, Vector3.one * 0.25f, 0.25f, 0f, iTween.EaseType.easeInCubic);
+            this.RhinoStateModel.gameObject.ScaleFrom(Vector3.one * 0.25f, 0.25f, 0f, iTween.EaseType.easeInCubic);
         }
     }
 
@@ -839,7 +839,7 @@ public class Player : Pawn
         {
             this.Puff();
             this.RhinoStateModel.transform.localScale = Vector3.one * 2f;
-            iTween.ScaleTo(this.RhinoStateModel.gameObject, Vector3.one * 0.25f, 0.25f, 0f, iTween.EaseType.easeInCubic);
+            this.RhinoStateModel.gameObject.ScaleTo(Vector3.one * 0.25f, 0.25f, 0f, iTween.EaseType.easeInCubic);
             InvokeManager.Add(this.HideRhinoStateModel, 0.26f);
         }
     }

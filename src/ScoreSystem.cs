@@ -44,7 +44,7 @@ public class ScoreSystem : MonoBehaviour {
             ProgressModel.Instance.SetBestAwardScoreForLevel(ArenaController.Instance.CurrentLevel, awardScore);
 
             if(!Config.IsMobile())
-                if (ArenaController.Instance.CurrentLevel > ArenaController.ArenaNumber.None && ArenaController.Instance.CurrentLevel < ArenaController.ArenaNumber.EndlessModeLevel)
+                if (ArenaController.Instance.CurrentLevel > ArenaController.ArenaNumber.TutorialLevel && ArenaController.Instance.CurrentLevel < ArenaController.ArenaNumber.EndlessModeLevel)
             {
                 int deltaScore = awardScore - oldBestScore;
                 if (oldBestScore > 0)

@@ -4,7 +4,6 @@
  * the span from the old fraction to the new one. A clear-gameplay message stops any running tween.
  */
 using UnityEngine;
-using UOS;
 
 public class TweenBar : MonoBehaviour 
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Linq;
-using Lunge;
 using System.Collections.Generic;
 
 public class Wave : MonoBehaviour
@@ -36,7 +35,7 @@ public class Wave : MonoBehaviour
 	}
 
 	#region leveleditor
-	public ArenaController.ArenaNumber Level = ArenaController.ArenaNumber.Tutorial;
+	public ArenaController.ArenaNumber Level = ArenaController.ArenaNumber.TutorialLevel;
 	public float MaxDelayAfterLastWaveHoldUp = 30;
 	public float currentWaveTime = 0;
 	public StylesUnlocks styleToUnlock; //Set this to the style that will be unlocked when the player clears this wave
@@ -88,7 +87,7 @@ public class Wave : MonoBehaviour
 			Wave wave = waves[i];
 			if (wave != this)
 			{
-				if (wave.Level > ArenaController.ArenaNumber.EandlessModeMiniWaveA)
+				if (wave.Level > ArenaController.ArenaNumber.EndlessModeLevel)
 				{
 					_arsenal.Add(wave);
 					_numberOfShotUses.Add(wave, 0);
@@ -141,7 +140,7 @@ public class Wave : MonoBehaviour
 		if (orderedShots.PeekFront()!=null)
 		{
 			
-			if (Level != ArenaController.ArenaNumber.Tutorial)
+			if (Level != ArenaController.ArenaNumber.TutorialLevel)
 			{
 				if (Level != ArenaController.ArenaNumber.EndlessModeLevel)
 				{

@@ -1,0 +1,6 @@
+public enum AnimationEvents
+{
+	OnAnimReachedCutscenePause,
+	OnHideConversationBox,
+	OnShowConversationBox
+}

@@ -1,0 +1,17 @@
+public enum CombatEvents
+{
+	OnAddedTargetToQueue,
+	OnDodge,
+	OnEnemyHitPlayer,
+	OnHealthRegenABit,
+	OnPlayerHitEnemy,
+	OnPlayerQuickChained,
+	OnSpecialEarnedRefresh,
+	OnSpecialFinishedActive,
+	OnSpecialStarted,
+	OnStartFinalKillingBlow,
+	OnVerbCompleted,
+	OnVerbInterrupted,
+	OnVerbQueued,
+	OnVerbStarted
+}

@@ -1,0 +1,20 @@
+public enum EnemyEvents
+{
+	OnEnemyBeginActiveAttack,
+	OnEnemyBeginTelegraph,
+	OnEnemyDeSpawned,
+	OnEnemyDied,
+	OnEnemyEndActiveAttack,
+	OnEnemyEndRecovery,
+	OnEnemyEndTelegraph,
+	OnEnemyLeftFormation,
+	OnEnemyReachedFormation,
+	OnEnemySpawned,
+	OnEnemyUnitsMaxedOut,
+	OnEnemyWipeOut,
+	OnEnterBastardMode,
+	OnExitBastardMode,
+	OnFreezePlayer,
+	OnUnFreezePlayer,
+	SignalStartWave
+}

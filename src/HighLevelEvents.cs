@@ -1,0 +1,19 @@
+public enum HighLevelEvents
+{
+	OnAbilityIntroComplete,
+	OnBeginArenaIntro,
+	OnBeginArenaOutro,
+	OnBeginCutScene,
+	OnClearGameplayElements,
+	OnCombatComplete,
+	OnCompletedSinglePlayer,
+	OnEndArenaIntro,
+	OnEndArenaOutro,
+	OnEndCutScene,
+	OnPauseGameplay,
+	OnPauseQuitGame,
+	OnPlayerDied,
+	OnUnlockAbility,
+	OnUnpauseGameplay,
+	OnWinArenaByClearOut
+}

@@ -1,0 +1,6 @@
+public enum InputMessage
+{
+	ButtonPressed,
+	ButtonReleasedInsideClickedButton,
+	InputUp
+}

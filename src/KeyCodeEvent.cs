@@ -1,0 +1,4 @@
+public enum KeyCodeEvent
+{
+	Match
+}

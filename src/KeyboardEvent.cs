@@ -1,0 +1,7 @@
+public enum KeyboardEvent
+{
+	Close,
+	Closed,
+	Open,
+	Opened
+}

@@ -1,0 +1,7 @@
+public enum OverlayMessage
+{
+	Close,
+	Open,
+	RequestClose,
+	RequestOpen
+}

@@ -1,0 +1,9 @@
+public enum ScoreEvents
+{
+	OnClearSightIncrement,
+	OnComboDropped,
+	OnComboUp,
+	OnFlagPickup,
+	OnPickupSpawned,
+	OnScoreIncremented
+}

@@ -1,0 +1,5 @@
+public enum ScreenMessage
+{
+	Enter,
+	Request
+}

@@ -1,0 +1,8 @@
+public enum ScreenName
+{
+	CutScene,
+	FirstTimeSurvivalWorld,
+	GamePlay,
+	MenuWorld,
+	ScoreWorld
+}

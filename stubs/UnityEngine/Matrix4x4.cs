@@ -1,0 +1,178 @@
+// Stand-in for the Unity engine's Matrix4x4 (UnityEngine): 4x4 transform matrix, fields mRowColumn.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Matrix4x4
+	{
+		public float m00, m01, m02, m03;
+		public float m10, m11, m12, m13;
+		public float m20, m21, m22, m23;
+		public float m30, m31, m32, m33;
+
+		public float this[int row, int column]
+		{
+			get
+			{
+				switch (row * 4 + column)
+				{
+					case 0: return m00;
+					case 1: return m01;
+					case 2: return m02;
+					case 3: return m03;
+					case 4: return m10;
+					case 5: return m11;
+					case 6: return m12;
+					case 7: return m13;
+					case 8: return m20;
+					case 9: return m21;
+					case 10: return m22;
+					case 11: return m23;
+					case 12: return m30;
+					case 13: return m31;
+					case 14: return m32;
+					case 15: return m33;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+			set
+			{
+				switch (row * 4 + column)
+				{
+					case 0: m00 = value; break;
+					case 1: m01 = value; break;
+					case 2: m02 = value; break;
+					case 3: m03 = value; break;
+					case 4: m10 = value; break;
+					case 5: m11 = value; break;
+					case 6: m12 = value; break;
+					case 7: m13 = value; break;
+					case 8: m20 = value; break;
+					case 9: m21 = value; break;
+					case 10: m22 = value; break;
+					case 11: m23 = value; break;
+					case 12: m30 = value; break;
+					case 13: m31 = value; break;
+					case 14: m32 = value; break;
+					case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+		}
+
+		public static Matrix4x4 zero => new Matrix4x4();
+		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			float x = q.x, y = q.y, z = q.z, w = q.w;
+			Matrix4x4 m;
+			m.m00 = (1f - 2f * (y * y + z * z)) * s.x;
+			m.m01 = 2f * (x * y - w * z) * s.y;
+			m.m02 = 2f * (x * z + w * y) * s.z;
+			m.m03 = pos.x;
+			m.m10 = 2f * (x * y + w * z) * s.x;
+			m.m11 = (1f - 2f * (x * x + z * z)) * s.y;
+			m.m12 = 2f * (y * z - w * x) * s.z;
+			m.m13 = pos.y;
+			m.m20 = 2f * (x * z - w * y) * s.x;
+			m.m21 = 2f * (y * z + w * x) * s.y;
+			m.m22 = (1f - 2f * (x * x + y * y)) * s.z;
+			m.m23 = pos.z;
+			m.m30 = 0f;
+			m.m31 = 0f;
+			m.m32 = 0f;
+			m.m33 = 1f;
+			return m;
+		}
+
+		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			this = TRS(pos, q, s);
+		}
+
+		public Vector3 MultiplyPoint(Vector3 v)
+		{
+			float px = m00 * v.x + m01 * v.y + m02 * v.z + m03;
+			float py = m10 * v.x + m11 * v.y + m12 * v.z + m13;
+			float pz = m20 * v.x + m21 * v.y + m22 * v.z + m23;
+			float pw = m30 * v.x + m31 * v.y + m32 * v.z + m33;
+			pw = 1f / pw;
+			return new Vector3(px * pw, py * pw, pz * pw);
+		}
+
+		public Vector3 MultiplyPoint3x4(Vector3 v) => new Vector3(
+			m00 * v.x + m01 * v.y + m02 * v.z + m03,
+			m10 * v.x + m11 * v.y + m12 * v.z + m13,
+			m20 * v.x + m21 * v.y + m22 * v.z + m23);
+
+		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
+			m00 * v.x + m01 * v.y + m02 * v.z,
+			m10 * v.x + m11 * v.y + m12 * v.z,
+			m20 * v.x + m21 * v.y + m22 * v.z);
+
+		public Matrix4x4 inverse
+		{
+			get
+			{
+				// Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero, as in Unity.
+				double[,] a = new double[4, 8];
+				for (int r = 0; r < 4; r++)
+				{
+					for (int c = 0; c < 4; c++) a[r, c] = this[r, c];
+					a[r, 4 + r] = 1.0;
+				}
+				for (int c = 0; c < 4; c++)
+				{
+					int pivot = c;
+					for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[pivot, c])) pivot = r;
+					if (Math.Abs(a[pivot, c]) < 1e-12) return zero;
+					if (pivot != c)
+					{
+						for (int k = 0; k < 8; k++)
+						{
+							double t = a[c, k];
+							a[c, k] = a[pivot, k];
+							a[pivot, k] = t;
+						}
+					}
+					double inv = 1.0 / a[c, c];
+					for (int k = 0; k < 8; k++) a[c, k] *= inv;
+					for (int r = 0; r < 4; r++)
+					{
+						if (r == c || a[r, c] == 0.0) continue;
+						double f = a[r, c];
+						for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
+					}
+				}
+				Matrix4x4 m = new Matrix4x4();
+				for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, 4 + c];
+				return m;
+			}
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			for (int r = 0; r < 4; r++)
+			{
+				for (int c = 0; c < 4; c++)
+				{
+					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+				}
+			}
+			return m;
+		}
+
+		public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
+			m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+			m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+			m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+			m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture,
+			"{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
+			m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);
+	}
+}
