@@ -189,8 +189,8 @@ public class ProgressModel : MonoBehaviour {
     }
 
     void OnCompletedSinglePlayer() {
-        SetStoryComplete();
         Instance.ResetStoryMode();
+        SetStoryComplete();
     }
 
     public void SetStoryComplete() {

@@ -61,7 +61,7 @@ namespace UnityEngine
 		public Component AddComponent (Type type)
 		{
 			foreach (RequireComponent required in type.GetCustomAttributes (typeof (RequireComponent), true))
-				if (GetComponent (required.m_Type0) == null) AddComponent (required.m_Type0);
+				if (GetComponent (required.m_Type0) == null && !required.m_Type0.IsAssignableFrom (type)) AddComponent (required.m_Type0);
 			var c = (Component)Activator.CreateInstance (type, true);
 			Attach (c);
 			if (live && activeFlag) Engine.AwakenComponent (c);

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class ServiceTests : GameTest
+{
+	// The models AppManager makes, and the arena controller and GamePlay screen of the MainGame scene, at the given level.
+	static GamePlayScreen Arena (ArenaController.ArenaNumber level)
+	{
+		Assert.NotNull (AppManager.Instance);
+		GamePlayScreen screen = null;
+		Engine.Compose (() =>
+		{
+			var arena = new GameObject ("Arena").AddComponent<ArenaController> ();
+			arena.levelVisualizations = new GameObject[0];
+			arena.AnimatedCameraBone = new GameObject ("CameraBone").transform;
+			arena.IntroPlayerModel = new GameObject ("IntroPlayer");
+			arena.IntroAnimations = new GameObject ("Intro").AddComponent<Animation> ();
+			arena.ClearSightTeleporterEffect = arena.gameObject.AddComponent<ParticleSystem> ();
+			arena.CurrentLevel = level;
+			screen = new GameObject ("GamePlay").AddComponent<GamePlayScreen> ();
+		});
+		return screen;
+	}
+
+	[Fact]
+	public void J24_LevelStartAndDeathReachTheTrackerWithTheirValues ()
+	{
+		Application.platform = RuntimePlatform.WindowsWebPlayer;
+		Arena (ArenaController.ArenaNumber.Arena2);
+		Frames (1);
+		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.GamePlay);
+		Seconds (3.1f);
+		Assert.Contains ("GoogleLog(game level starts levelNumber 2)", GoogleAnalyticsPlugin.calls);
+		Assert.Contains (Application.externalCalls, c => c.Contains ("//webstat.tracker.example/b/ss/") && c.Contains ("&c30=game%20level%20starts_obtalin_2&"));
+
+		Seconds (3.5f);
+		Messenger<HighLevelEvents, BaseUnit>.postMessage (HighLevelEvents.OnPlayerDied, null);
+		Assert.Equal ("GoogleLog(game over levelNumber 2)", GoogleAnalyticsPlugin.calls.Last ());
+		Assert.Contains ("&pageName=game%20over&", Application.externalCalls.Last ());
+		Assert.Contains ("event6%3D3%3B", Application.externalCalls.Last ());
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J25_SaveReachesTheBackendWithTheIdAndSignature ()
+	{
+		var backend = new GameBackendStub ();
+		string before = Environment.GetEnvironmentVariable ("GAME_SERVER_URL");
+		backend.Start ();
+		try
+		{
+			Environment.SetEnvironmentVariable ("GAME_SERVER_URL", backend.URL);
+			AppManager.Instance.GetComponent<NetworkModel> ().Save ();
+			for (int i = 0; i < 500 && backend.forms.Count == 0; i++) { Frames (1); Thread.Sleep (10); }
+		}
+		finally
+		{
+			backend.Stop ();
+			Environment.SetEnvironmentVariable ("GAME_SERVER_URL", before);
+		}
+		var form = backend.forms.Single ();
+		Assert.Equal ("123456478945646", form["facebook_id"]);
+		Assert.Equal ("0f6c3ac366eed4a851339b6a55fb54c4", form["signature"]);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J26_DebugKeysCaptureToggleAndReport ()
+	{
+		string shot = Application.persistentDataPath + "/ObtaLinScreenShot0.png";
+		File.Delete (shot);
+		FPSDisplay fps = null;
+		Engine.Compose (() =>
+		{
+			var debug = new GameObject ("Debug");
+			debug.AddComponent<ApplicationMain> ();
+			debug.AddComponent<GarbageCollectionForcer> ();
+			fps = new GameObject ("FPS").AddComponent<FPSDisplay> ();
+			fps.gameObject.AddComponent<MeshRenderer> ();
+			fps.gameObject.AddComponent<tk2dTextMesh> ();
+			new GameObject ("FPSCamera").AddComponent<Camera> ().transform.parent = fps.transform;
+			new GameObject ("Crate").AddComponent<BoxCollider> ();
+			new GameObject ("Ball").AddComponent<Rigidbody> ().gameObject.AddComponent<SphereCollider> ();
+		});
+		Engine.PressKey (KeyCode.S);
+		Frames (2);
+		Assert.True (File.Exists (shot));
+		File.Delete (shot);
+
+		Assert.False (fps.renderer.enabled);
+		Engine.PressKey (KeyCode.F);
+		Frames (2);
+		Assert.True (fps.renderer.enabled && fps.GetComponentInChildren<Camera> ().enabled);
+		Assert.StartsWith ("FPS: ", fps.GetComponent<tk2dTextMesh> ().text);
+
+		Engine.PressKey (KeyCode.C);
+		Frames (2);
+		Assert.Equal (new[] { "Crate collider doesn't have rigidbody Debug" }, Debug.lines.Where (l => l.Contains ("rigidbody")));
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J27_TypedWinAndLoseCheatsEndTheArena ()
+	{
+		Arena (ArenaController.ArenaNumber.Arena2);
+		CutSceneStyles? cutScene = null;
+		Messenger<HighLevelEvents, CutSceneStyles>.addListener (HighLevelEvents.OnBeginCutScene, style => cutScene = style);
+		Frames (1);
+
+		Engine.Type ("win");
+		Seconds (1f);
+		Assert.Equal (ArenaController.ArenaNumber.Arena3, ProgressModel.Instance.GetStoryLevel ());
+		Assert.Equal (CutSceneStyles.WonLastLevel, cutScene);
+
+		Engine.Type ("lose");
+		Frames (2);
+		Assert.Equal (CutSceneStyles.LostLevel, cutScene);
+		Assert.Empty (Engine.Exceptions);
+	}
+}
