@@ -66,26 +66,6 @@ public class iTween : MonoBehaviour
 		}
 	}
 
-	public static void MoveTo(GameObject target, Vector3 position, float time, float delay, EaseType easeType)
-	{
-		MoveTo(target, Hash("position", position, "time", time, "delay", delay, "easetype", easeType));
-	}
-
-	public static void RotateBy(GameObject target, Vector3 amount, float time, float delay, EaseType easeType)
-	{
-		RotateBy(target, Hash("amount", amount, "time", time, "delay", delay, "easetype", easeType));
-	}
-
-	public static void ScaleTo(GameObject target, Vector3 scale, float time, float delay, EaseType easeType)
-	{
-		ScaleTo(target, Hash("scale", scale, "time", time, "delay", delay, "easetype", easeType));
-	}
-
-	public static void ScaleFrom(GameObject target, Vector3 scale, float time, float delay, EaseType easeType)
-	{
-		ScaleFrom(target, Hash("scale", scale, "time", time, "delay", delay, "easetype", easeType));
-	}
-
 	public static void MoveTo(GameObject target, Hashtable args)
 	{
 		iTween t = Launch(target, args, Kind.Move);

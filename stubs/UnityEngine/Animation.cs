@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy animation (UnityEngine): Animation, AnimationState, AnimationClip, WrapMode, PlayMode, TrackedReference. Clips carry only a length; playing advances state time each frame.
+// Stand-in for the Unity engine's legacy animation (UnityEngine): Animation, AnimationState, AnimationClip, AnimationEvent, WrapMode, PlayMode, TrackedReference. Clips carry only a length and their events; playing advances state time each frame and sends the events passed to the animated object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,11 +59,23 @@ namespace UnityEngine
 		}
 	}
 
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+	}
+
 	public class AnimationClip : Object
 	{
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 		public float length { get; set; }
 		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			events.Add(evt);
+		}
 
 		public static AnimationClip Create(string name, float length)
 		{
@@ -245,15 +257,23 @@ namespace UnityEngine
 		{
 			if (!enabled)
 				return;
+			List<string> passed = new List<string>();
 			foreach (AnimationState s in states)
 			{
 				if (!s.enabled)
 					continue;
+				float from = s.time;
 				s.time += Time.deltaTime * s.speed;
+				if (s.clip != null)
+					foreach (AnimationEvent e in s.clip.events)
+						if (e.time > from && e.time <= s.time)
+							passed.Add(e.functionName);
 				bool once = s.wrapMode == WrapMode.Once || s.wrapMode == WrapMode.Default;
 				if (once && (s.speed < 0f ? s.time <= 0f : s.time >= s.length))
 					StopState(s);
 			}
+			foreach (string name in passed)
+				gameObject.SendMessage(name, SendMessageOptions.DontRequireReceiver);
 		}
 
 		internal override void OnEngineCloned(Component source, Func<Object, Object> remap)
