@@ -26,6 +26,79 @@ public class ServiceTests : GameTest
 		return screen;
 	}
 
+	static T Child<T> (Component parent, string name) where T : Component
+	{
+		var go = new GameObject (name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T> ();
+	}
+
+	// The award overlay with its four award sprites and numbers, and the cut scene screen that opens it after a won
+	// arena: its stage clips, characters with shadows, sky, worlds, buttons and text.
+	static AwardOverlay ComposeAwards ()
+	{
+		AwardOverlay overlay = new GameObject ("Award").AddComponent<AwardOverlay> ();
+		overlay.awardsXML = Resources.Load ("Awards");
+		Child<Camera> (overlay, "AwardCamera");
+		overlay.background = Child<tk2dSlicedSprite> (overlay, "Back");
+		overlay.awards = new tk2dSprite[4];
+		overlay.awardGUINumbers = new tk2dTextMesh[4];
+		for (int i = 0; i < 4; i++)
+		{
+			overlay.awards[i] = Child<tk2dSprite> (overlay.background, "Award" + i);
+			overlay.awards[i].spriteNames = new[] { "Award", "BlankAward" };
+			overlay.awardGUINumbers[i] = Child<tk2dTextMesh> (overlay.awards[i], "Number" + i);
+		}
+
+		CutSceneScreen cut = new GameObject ("CutScene").AddComponent<CutSceneScreen> ();
+		cut.cutsceneCamera = Child<Camera> (cut, "CutSceneCamera");
+		cut.CutSceneAnimation = Child<Animation> (cut, "Stage");
+		foreach (string clip in new[] { "CutSceneCameraLight", "CutSceneCharactersLight" })
+			cut.CutSceneAnimation.AddClip (AnimationClip.Create (clip, 8f), clip);
+		cut.PlayerCutSceneModel = Child<MeshRenderer> (cut, "Hero");
+		cut.WiseGuyCutSceneModel = Child<MeshRenderer> (cut, "WiseGuy");
+		foreach (Renderer model in new[] { cut.PlayerCutSceneModel, cut.WiseGuyCutSceneModel })
+		{
+			Child<MeshFilter> (model, "Shadow").gameObject.AddComponent<MeshRenderer> ();
+			model.transform.GetChild (0).gameObject.AddComponent<DropShadowSolid> ();
+		}
+		cut.skybox = Child<MeshRenderer> (cut, "Sky").gameObject.AddComponent<SkyBoxCutscenes> ();
+		cut.SmokePuff = Engine.CreatePrefab ("SmokePuff").AddComponent<ParticleSystem> ();
+		cut.lightWorld = new GameObject ("LightWorld");
+		cut.darkWorld = new GameObject ("DarkWorld");
+		cut.skipButton = Child<BoxCollider> (cut, "Skip").gameObject.AddComponent<Button> ();
+		cut.nextButton = Child<BoxCollider> (cut, "Next").gameObject.AddComponent<Button> ();
+		cut.prevButton = Child<BoxCollider> (cut, "Prev").gameObject.AddComponent<Button> ();
+		cut.textBox = Child<tk2dTextMesh> (cut, "Text");
+		return overlay;
+	}
+
+	[Fact]
+	public void J23_WinWithAwardsShowsThemAndHandsTheTotalsToThePage ()
+	{
+		Application.platform = RuntimePlatform.WindowsWebPlayer;
+		AwardOverlay overlay = null;
+		Engine.Compose (() =>
+		{
+			Arena (ArenaController.ArenaNumber.Arena2);
+			Player player = MenuScene.AddPlayer ();
+			player.MonkeyStateModel = Child<MeshRenderer> (player, "Monkey");
+			player.gameObject.AddComponent<ScoreSystem> ();
+			new GameObject ("Sounds").AddComponent<SoundEffects> ();
+			overlay = ComposeAwards ();
+		});
+		Frames (1);
+
+		Messenger<HighLevelEvents, BaseUnit>.postMessage (HighLevelEvents.OnWinArenaByClearOut, null);
+		Seconds (3.2f);
+		Assert.True (overlay.GetComponentInChildren<Camera> ().enabled);
+		Assert.All (overlay.awardGUINumbers, n => Assert.Equal ("2", n.text));
+		Assert.All (overlay.awards, a => Assert.True (a.gameObject.active && a.transform.localScale == Vector3.one));
+		Assert.Contains ("SubmitScores(0, 2, 2, 2, 2)", Application.externalCalls);
+		Assert.Equal ("0,2,2,2,2", PlayerPrefs.GetString ("TOTAL_SCORES"));
+		Assert.Empty (Engine.Exceptions);
+	}
+
 	[Fact]
 	public void J24_LevelStartAndDeathReachTheTrackerWithTheirValues ()
 	{
@@ -119,6 +192,20 @@ public class ServiceTests : GameTest
 		Engine.Type ("lose");
 		Frames (2);
 		Assert.Equal (CutSceneStyles.LostLevel, cutScene);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void CheatsAreOffInTheWebPlayer ()
+	{
+		Application.platform = RuntimePlatform.WindowsWebPlayer;
+		Arena (ArenaController.ArenaNumber.Arena2);
+		bool cutScene = false;
+		Messenger<HighLevelEvents, CutSceneStyles>.addListener (HighLevelEvents.OnBeginCutScene, style => cutScene = true);
+		Frames (1);
+		Engine.Type ("lose");
+		Frames (2);
+		Assert.False (cutScene);
 		Assert.Empty (Engine.Exceptions);
 	}
 }

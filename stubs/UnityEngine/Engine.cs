@@ -212,7 +212,7 @@ namespace UnityEngine
 
 		internal static void Awaken (GameObject root)
 		{
-			foreach (GameObject go in Tree (root)) if (go.activeFlag) foreach (Component c in go.components.ToArray ()) AwakenComponent (c);
+			foreach (GameObject go in Tree (root).ToList ()) if (go.activeFlag) foreach (Component c in go.components.ToArray ()) AwakenComponent (c);
 		}
 
 		static IEnumerable<GameObject> Tree (GameObject root)
