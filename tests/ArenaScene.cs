@@ -11,7 +11,6 @@ class ArenaScene
 	public const float IntroLength = 6f; // the arena intro clip: the player drops in within it
 	public static readonly int InputLayer = LayerMask.NameToLayer ("Input");
 
-	public MainGameScene main;
 	public GamePlayScreen screen;
 	public GamePlayCamera cam;
 	public GamePlayUI ui;
@@ -19,11 +18,10 @@ class ArenaScene
 	public HeartBar hearts;
 	public tk2dTextMesh scoreText, chainText;
 	public IntroUI intro;
+	public tk2dTextMesh bestSurvivalText;
 	public ArenaController arena;
-	public MobDirector director;
 	public SpawnBox spawnBox;
 	public Player player;
-	public PlayerHealth health;
 	public readonly Dictionary<ArenaController.ArenaNumber, Wave> waves = new Dictionary<ArenaController.ArenaNumber, Wave> ();
 	public readonly Dictionary<MobDirector.EnemyType, BaseUnit> enemies = new Dictionary<MobDirector.EnemyType, BaseUnit> ();
 
@@ -31,6 +29,7 @@ class ArenaScene
 	public static ArenaScene Load (ArenaController.ArenaNumber level)
 	{
 		var scene = new ArenaScene ();
+		Random.seed = 7; // the same spawn points and turns each run
 		MobDirector.allActiveEnemies.Clear (); // statics a fresh run starts without
 		MobDirector.activeEnemiesByType.Clear ();
 		Engine.RegisterScene ("MainGame", scene.Build);
@@ -52,6 +51,12 @@ class ArenaScene
 		waves[level].shotStack.Add (new Wave.EnemyShot { SpawnTarget = spawnBox, prefabToSpawn = enemies[type].gameObject, numberToSpawn = count, HoldUpNextWave = holdUp });
 	}
 
+	// A click on the enemy's button, which follows its body (the model bounces and lunges).
+	public void Hit (BaseUnit unit)
+	{
+		Click (unit.transform.position + Vector3.up * 0.5f);
+	}
+
 	public Vector2 ScreenPoint (Vector3 world)
 	{
 		Vector3 p = cam.camera.WorldToScreenPoint (world);
@@ -71,6 +76,18 @@ class ArenaScene
 		return list;
 	}
 
+	// The popup texts shown while the game runs on for the given time.
+	public List<string> PopupsDuring (float seconds)
+	{
+		var seen = new List<string> ();
+		for (int frame = 0; frame * Engine.FrameTime < seconds; frame++)
+		{
+			Engine.Step ();
+			foreach (string text in Popups ()) if (!seen.Contains (text)) seen.Add (text);
+		}
+		return seen;
+	}
+
 	public List<string> Popups ()
 	{
 		var texts = new List<string> ();
@@ -87,8 +104,7 @@ class ArenaScene
 		BuildScreen ();
 		BuildArena ();
 		BuildMobs ();
-		main = new GameObject ("MainGame").AddComponent<MainGameScene> ();
-		main.prefabEnemies = new List<BaseUnit> (enemies.Values).ToArray ();
+		new GameObject ("MainGame").AddComponent<MainGameScene> ().prefabEnemies = new List<BaseUnit> (enemies.Values).ToArray ();
 	}
 
 	void BuildPlayer ()
@@ -102,8 +118,9 @@ class ArenaScene
 		p.AddComponent<FlockManager> ().flockPrefabs = new List<Flock> { Flock<StrongHornFlock> (), Flock<FearLineFlock> (), Flock<VerminFlock> (), Flock<IceApeFlock> (), Flock<HowlerFlock> (), Flock<DummyFlock> (), Flock<TiggerFlock> () };
 		p.AddComponent<AIAttackManager> ().CounterAttackVsChain = new AnimationCurve (new Keyframe (0f, 1f));
 		p.AddComponent<ClearSightAwards> ();
-		health = p.AddComponent<PlayerHealth> ();
+		PlayerHealth health = p.AddComponent<PlayerHealth> ();
 		health.StartHealth = 3;
+		health.StartRechargingAfter = 5f;
 		health.KnockBackPrefab = Prefab<KnockBackMove> ("KnockBack");
 		health.DeathKnockBackPrefab = Prefab<DeathMove> ("DeathKnockBack");
 		DashGesture dash = p.AddComponent<DashGesture> ();
@@ -123,8 +140,8 @@ class ArenaScene
 		shadow.AddComponent<MeshFilter> ();
 		shadow.AddComponent<MeshRenderer> ();
 		shadow.AddComponent<DropShadowSolid> ();
-		Detector (p, 2.5f, "OnEnemyCloseEnter", "OnEnemyCloseExit");
-		Detector (p, 4f, "OnEnemyEnter", "OnEnemyExit");
+		Detector (p, 4f, "OnEnemyCloseEnter", "OnEnemyCloseExit");
+		Detector (p, 6f, "OnEnemyEnter", "OnEnemyExit");
 	}
 
 	void BuildScreen ()
@@ -187,6 +204,13 @@ class ArenaScene
 		intro.topText = Part (i, "Top").AddComponent<tk2dTextMesh> ();
 		intro.bottomText = Part (i, "Bottom").AddComponent<tk2dTextMesh> ();
 		Part (i, "Bars").AddComponent<MeshRenderer> ();
+
+		GameObject o = new GameObject ("EndlessModeScore");
+		o.AddComponent<EndlessModeScoreOverlay> ();
+		Part (o, "Camera").AddComponent<Camera> ();
+		GameObject best = Part (o, "BestScore");
+		bestSurvivalText = best.AddComponent<tk2dTextMesh> ();
+		best.AddComponent<BestScoreUI> ().PersonalBest = Part (best, "PersonalBest").transform;
 	}
 
 	void BuildArena ()
@@ -222,7 +246,7 @@ class ArenaScene
 	void BuildMobs ()
 	{
 		GameObject m = new GameObject ("MobDirector");
-		director = m.AddComponent<MobDirector> ();
+		m.AddComponent<MobDirector> ();
 		for (var level = ArenaController.ArenaNumber.TutorialLevel; level <= ArenaController.ArenaNumber.EndlessModeLevel; level++)
 		{
 			Wave wave = Part (m, level + "Wave").AddComponent<Wave> ();
@@ -264,7 +288,7 @@ class ArenaScene
 		e.AddComponent<TelegraphAttackShell> ();
 		e.AddComponent<ClearSightSpawner> ().IconPrefab = icon;
 		Health health = type == MobDirector.EnemyType.Dummy ? e.AddComponent<DummyHealth> () : type == MobDirector.EnemyType.Tigger ? e.AddComponent<TiggerHealth> () : e.AddComponent<Health> ();
-		health.StartHealth = 2;
+		health.StartHealth = 3;
 		e.AddComponent<ScoreValue> ().Score = 100;
 		T unit = e.AddComponent<T> ();
 		unit.Model = Model (e);

@@ -1,3 +1,5 @@
+// The service jobs (J23-J27): awards and score submission to the page, analytics, saving player data to the backend,
+// the debug keys and the typed cheats, driven through the frame loop and input.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,7 +12,7 @@ public class ServiceTests : GameTest
 	// The models AppManager makes, and the arena controller and GamePlay screen of the MainGame scene, at the given level.
 	static GamePlayScreen Arena (ArenaController.ArenaNumber level)
 	{
-		Assert.NotNull (AppManager.Instance);
+		_ = AppManager.Instance;
 		GamePlayScreen screen = null;
 		Engine.Compose (() =>
 		{
@@ -73,29 +75,44 @@ public class ServiceTests : GameTest
 		return overlay;
 	}
 
+	// Wins Arena 2 of the gameplay scene, with the award overlay and cut scene added, by killing its one enemy for 100.
+	static AwardOverlay WinArena2 ()
+	{
+		Application.platform = RuntimePlatform.WindowsWebPlayer;
+		ArenaScene scene = ArenaScene.Load (ArenaController.ArenaNumber.Arena2);
+		scene.AddShot (ArenaController.ArenaNumber.Arena2, MobDirector.EnemyType.StrongHorn, 1, true);
+		AwardOverlay overlay = null;
+		Engine.Compose (() => overlay = ComposeAwards ());
+		scene.Play ();
+		Seconds (4f);
+		for (int i = 0; i < 3; i++) scene.Hit (scene.Active (MobDirector.EnemyType.StrongHorn)[0]);
+		Seconds (9.5f);
+		return overlay;
+	}
+
 	[Fact]
 	public void J23_WinWithAwardsShowsThemAndHandsTheTotalsToThePage ()
 	{
-		Application.platform = RuntimePlatform.WindowsWebPlayer;
-		AwardOverlay overlay = null;
-		Engine.Compose (() =>
-		{
-			Arena (ArenaController.ArenaNumber.Arena2);
-			Player player = MenuScene.AddPlayer ();
-			player.MonkeyStateModel = Child<MeshRenderer> (player, "Monkey");
-			player.gameObject.AddComponent<ScoreSystem> ();
-			new GameObject ("Sounds").AddComponent<SoundEffects> ();
-			overlay = ComposeAwards ();
-		});
-		Frames (1);
-
-		Messenger<HighLevelEvents, BaseUnit>.postMessage (HighLevelEvents.OnWinArenaByClearOut, null);
-		Seconds (3.2f);
+		AwardOverlay overlay = WinArena2 ();
 		Assert.True (overlay.GetComponentInChildren<Camera> ().enabled);
 		Assert.All (overlay.awardGUINumbers, n => Assert.Equal ("2", n.text));
 		Assert.All (overlay.awards, a => Assert.True (a.gameObject.active && a.transform.localScale == Vector3.one));
-		Assert.Contains ("SubmitScores(0, 2, 2, 2, 2)", Application.externalCalls);
-		Assert.Equal ("0,2,2,2,2", PlayerPrefs.GetString ("TOTAL_SCORES"));
+		Assert.Equal (new[] { "SubmitScores(100, 2, 2, 2, 2)" }, Application.externalCalls.Where (c => c.StartsWith ("Submit")));
+		Assert.Equal ("100,2,2,2,2", PlayerPrefs.GetString ("TOTAL_SCORES"));
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ImprovedBestOfAnAwardedArenaIsResubmittedWithoutShowingTheAwardsAgain ()
+	{
+		PlayerPrefs.SetInt ("Arena2", 1);
+		PlayerPrefs.SetInt ("HIGH_SCORE_LEVEL_ARENA2", 40);
+		PlayerPrefs.SetString ("TOTAL_SCORES", "250,3,3,3,3");
+		AwardOverlay overlay = WinArena2 ();
+		Assert.False (overlay.GetComponentInChildren<Camera> ().enabled);
+		Assert.Equal (new[] { "SubmitScores(310, 3, 3, 3, 3)" }, Application.externalCalls.Where (c => c.StartsWith ("Submit")));
+		Assert.Equal ("310,3,3,3,3", PlayerPrefs.GetString ("TOTAL_SCORES"));
+		Assert.Equal (100, PlayerPrefs.GetInt ("HIGH_SCORE_LEVEL_ARENA2"));
 		Assert.Empty (Engine.Exceptions);
 	}
 

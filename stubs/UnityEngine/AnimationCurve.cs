@@ -23,6 +23,7 @@ namespace UnityEngine
 		}
 	}
 
+	[Serializable]
 	public class AnimationCurve
 	{
 		Keyframe[] m_Keys;

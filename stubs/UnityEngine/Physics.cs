@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Physics (UnityEngine): raycasts and sphere casts against the scene's colliders
 // (layer masks honoured, triggers hit), and the fixed-step simulation that moves rigidbodies and sends the
-// OnTrigger*/OnCollision* messages.
+// OnTrigger*/OnCollision* messages (layer pairs set to ignore each other, the project's collision matrix, never touch).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,13 +12,22 @@ namespace UnityEngine
 		class Contact { public Collider a, b; public bool trigger; }
 
 		static Dictionary<(int, int), Contact> contacts = new Dictionary<(int, int), Contact>();
+		static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
 		public static float minPenetrationForPenalty { get; set; } = 0.01f;
 
 		internal static void Reset()
 		{
 			contacts.Clear();
+			ignoredLayers.Clear();
 			minPenetrationForPenalty = 0.01f;
+		}
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+			if (ignore) ignoredLayers.Add(pair);
+			else ignoredLayers.Remove(pair);
 		}
 
 		internal static List<Collider> Colliders()
@@ -205,6 +214,8 @@ namespace UnityEngine
 					int j = order[oj];
 					Rigidbody ri = bodies[i], rj = bodies[j];
 					if (ri == rj) continue;
+					int la = all[i].gameObject.layer, lb = all[j].gameObject.layer;
+					if (ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)))) continue;
 					bool trigger = all[i].isTrigger || all[j].isTrigger;
 					if (!trigger && !(ri != null && !ri.isKinematic) && !(rj != null && !rj.isKinematic)) continue;
 					if (!Overlap(shapes[i], shapes[j], boxes[i], boxes[j])) continue;

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's Rigidbody (UnityEngine): position/rotation on the transform, velocity moved each
-// fixed step (no gravity), forces, MovePosition/MoveRotation applied at the next fixed step, and SweepTest.
+// Stand-in for the Unity engine's Rigidbody (UnityEngine): a position set on the body moves the body at once and its
+// transform at the next fixed step (unless the transform was moved since), rotation on the transform, velocity moved
+// each fixed step (no gravity), forces, MovePosition/MoveRotation applied at the next fixed step, and SweepTest.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,18 @@ namespace UnityEngine
 		Vector3? movePosition;
 		Quaternion? moveRotation;
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		Vector3? bodyPosition;
+		Vector3 transformAtSet;
+
+		public Vector3 position
+		{
+			get { return bodyPosition ?? transform.position; }
+			set
+			{
+				bodyPosition = value;
+				transformAtSet = transform.position;
+			}
+		}
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
@@ -55,18 +67,20 @@ namespace UnityEngine
 
 		internal void Integrate(float dt)
 		{
-			if (movePosition.HasValue) position = movePosition.Value;
+			if (bodyPosition.HasValue && transform.position == transformAtSet) transform.position = bodyPosition.Value;
+			bodyPosition = null;
+			if (movePosition.HasValue) transform.position = movePosition.Value;
 			if (moveRotation.HasValue) rotation = moveRotation.Value;
 			movePosition = null;
 			moveRotation = null;
 			if (isKinematic) return;
-			if (velocity.sqrMagnitude > 0f) position += velocity * dt;
+			if (velocity.sqrMagnitude > 0f) transform.position += velocity * dt;
 			float w = angularVelocity.magnitude;
 			if (w > 0f) rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * rotation;
 		}
 
-		// The body's own solid colliders, each swept as probes: a sphere at its centre (radius grown by its smallest
-		// half extent) and spheres (or rays, for boxes) from the corners of its core.
+		// The body's own solid colliders, placed where the body is, each swept as probes: a sphere at its centre (radius
+		// grown by its smallest half extent) and spheres (or rays, for boxes) from the corners of its core.
 		public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float distance)
 		{
 			hitInfo = new RaycastHit();
@@ -76,6 +90,7 @@ namespace UnityEngine
 			foreach (Collider own in GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger && c.attachedRigidbody == this))
 			{
 				Shape s = own.GetShape();
+				s.c += position - transform.position;
 				var probes = new List<(Vector3, float)> { (s.c, s.r + Math.Min(s.h.x, Math.Min(s.h.y, s.h.z))) };
 				if (!s.IsPoint)
 					for (int i = 0; i < 8; i++)
