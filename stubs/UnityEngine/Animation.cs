@@ -69,7 +69,6 @@ namespace UnityEngine
 	{
 		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
 
 		public void AddEvent(AnimationEvent evt)
@@ -134,17 +133,6 @@ namespace UnityEngine
 			}
 		}
 
-		public WrapMode wrapMode
-		{
-			get { return mode; }
-			set
-			{
-				mode = value;
-				foreach (AnimationState s in states)
-					s.wrapMode = value;
-			}
-		}
-
 		public AnimationState this[string name]
 		{
 			get { return states.Find(s => s.name == name); }
@@ -155,21 +143,10 @@ namespace UnityEngine
 			get { return states.Exists(s => s.enabled); }
 		}
 
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.enabled;
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState { owner = this, name = newName, clip = clip, wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : mode });
-		}
-
-		public int GetClipCount()
-		{
-			return states.Count;
 		}
 
 		public bool Play()

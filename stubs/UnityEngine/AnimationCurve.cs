@@ -47,9 +47,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length => m_Keys.Length;
-		public Keyframe this[int index] => m_Keys[index];
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);

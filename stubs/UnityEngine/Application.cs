@@ -82,12 +82,6 @@ namespace UnityEngine
 			pendingLevel = name;
 		}
 
-		public static void Quit()
-		{
-			quitRequested = true;
-			Debug.Log("Application.Quit");
-		}
-
 		public static void OpenURL(string url)
 		{
 			openedURLs.Add(url);

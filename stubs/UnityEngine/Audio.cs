@@ -39,11 +39,7 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
-		public float minDistance = 1f;
-		public float maxDistance = 500f;
 		public float time;
 		bool playing, paused;
 
@@ -73,26 +69,10 @@ namespace UnityEngine
 			played.Add(clip);
 		}
 
-		public void PlayOneShot(AudioClip clip)
-		{
-			PlayOneShot(clip, 1f);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip != null)
-				played.Add(clip);
-		}
-
 		public void Stop()
 		{
 			playing = paused = false;
 			time = 0f;
-		}
-
-		public void Pause()
-		{
-			paused = playing;
 		}
 
 		internal override void EngineTick()

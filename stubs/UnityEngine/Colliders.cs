@@ -19,7 +19,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public class Collision
@@ -27,8 +26,6 @@ namespace UnityEngine
 		internal Collision(Collider other) { collider = other; }
 		public Collider collider { get; private set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	// A world shape: a box core (half extents h along orthonormal axes; all zero for a sphere, one axis for a

@@ -34,7 +34,5 @@ namespace UnityEngine
 		public bool alt { get; set; }
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
 		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
-
-		public void Use() { type = EventType.Used; }
 	}
 }

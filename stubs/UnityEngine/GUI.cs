@@ -7,16 +7,9 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static Color color = Color.white;
-		public static int depth;
-
 		public static bool Button(Rect position, string text)
 		{
 			return false;
-		}
-
-		public static void Label(Rect position, string text)
-		{
 		}
 
 		public static void DrawTexture(Rect position, Texture image)
@@ -42,14 +35,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void BeginVertical(params GUILayoutOption[] options)
-		{
-		}
-
-		public static void EndVertical()
-		{
-		}
-
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
 			return false;
@@ -62,16 +47,6 @@ namespace UnityEngine
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
 		{
 			return value;
-		}
-
-		public static GUILayoutOption Width(float width)
-		{
-			return new GUILayoutOption();
-		}
-
-		public static GUILayoutOption Height(float height)
-		{
-			return new GUILayoutOption();
 		}
 	}
 }

@@ -29,25 +29,5 @@ namespace UnityEngine
 				return s_NextLayer++;
 			}
 		}
-
-		public static string LayerToName(int layer)
-		{
-			lock (s_Layers)
-			{
-				foreach (KeyValuePair<string, int> pair in s_Layers) if (pair.Value == layer) return pair.Key;
-			}
-			return "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string layerName in layerNames)
-			{
-				int layer = NameToLayer(layerName);
-				if (layer != -1) mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 }

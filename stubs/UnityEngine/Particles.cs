@@ -27,26 +27,6 @@ namespace UnityEngine
 			Engine.RegisterTicker(this);
 		}
 
-		public bool isPlaying
-		{
-			get { return playing; }
-		}
-
-		public bool isStopped
-		{
-			get { return !playing && particles.Count == 0; }
-		}
-
-		public int particleCount
-		{
-			get { return particles.Count; }
-		}
-
-		public bool IsAlive()
-		{
-			return playing || particles.Count > 0;
-		}
-
 		public void Play()
 		{
 			Play(true);
@@ -72,11 +52,6 @@ namespace UnityEngine
 		public void Stop(bool withChildren)
 		{
 			ForEach(withChildren, p => p.playing = false);
-		}
-
-		public void Clear()
-		{
-			Clear(true);
 		}
 
 		public void Clear(bool withChildren)

@@ -119,11 +119,6 @@ namespace UnityEngine
 			return Table.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Table.Remove(key);
-		}
-
 		public static void DeleteAll()
 		{
 			Table.Clear();

@@ -40,15 +40,5 @@ namespace UnityEngine
 		}
 
 		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, 2f * Mathf.PI);
-				float r = (float)Math.Sqrt(value);
-				return new Vector2(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle));
-			}
-		}
 	}
 }

@@ -131,6 +131,5 @@ namespace UnityEngine
 
 	public class Skybox : Behaviour
 	{
-		public Material material;
 	}
 }

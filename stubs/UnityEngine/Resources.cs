@@ -30,11 +30,6 @@ namespace UnityEngine
 		{
 			get { return content; }
 		}
-
-		public byte[] bytes
-		{
-			get { return data ?? Encoding.UTF8.GetBytes(content); }
-		}
 	}
 
 	public static class Resources

@@ -19,12 +19,8 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-		public static Vector4 one => new Vector4(1f, 1f, 1f, 1f);
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z + w * w);
 		public float sqrMagnitude => x * x + y * y + z * z + w * w;
-
-		public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
 		public static Vector4 MoveTowards(Vector4 current, Vector4 target, float maxDistanceDelta)
 		{
