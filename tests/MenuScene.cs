@@ -47,13 +47,7 @@ class MenuScene
 		GameObject fade = Panel ("Fade");
 		fade.AddComponent<FadeOverlay> ().fill = fade.AddComponent<tk2dSprite> ();
 
-		GameObject t = Panel ("Title");
-		title = t.AddComponent<TitleMenuOverlay> ();
-		title.storyButton = Button<SpriteButton> (t, -0.6f, 0.3f);
-		title.survivalButton = Button<SpriteButton> (t, 0.6f, 0.3f);
-		title.survivalModeLocked = Button<SpriteButton> (t, 0.6f, -0.1f);
-		title.androidButton = Button<SpriteButton> (t, -0.6f, -0.7f);
-		title.appleButton = Button<SpriteButton> (t, 0.6f, -0.7f);
+		title = Title (Panel ("Title"));
 
 		GameObject s = Panel ("Story");
 		story = s.AddComponent<StoryMenuOverlay> ();
@@ -148,6 +142,18 @@ class MenuScene
 		go.AddComponent<MeshRenderer> ();
 		go.AddComponent<tk2dSprite> ();
 		return go.AddComponent<T> ();
+	}
+
+	// The title menu overlay on panel t, with its story, survival, locked-survival and store buttons.
+	internal static TitleMenuOverlay Title (GameObject t)
+	{
+		TitleMenuOverlay title = t.AddComponent<TitleMenuOverlay> ();
+		title.storyButton = Button<SpriteButton> (t, -0.6f, 0.3f);
+		title.survivalButton = Button<SpriteButton> (t, 0.6f, 0.3f);
+		title.survivalModeLocked = Button<SpriteButton> (t, 0.6f, -0.1f);
+		title.androidButton = Button<SpriteButton> (t, -0.6f, -0.7f);
+		title.appleButton = Button<SpriteButton> (t, 0.6f, -0.7f);
+		return title;
 	}
 
 	static LoadArenaButton ArenaButton (GameObject parent, float x, ArenaController.ArenaNumber arena)

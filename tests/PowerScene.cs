@@ -113,13 +113,7 @@ class PowerScene
 		score.FlagPickupPrefab = Pickup<FlagPickup> ("Flag", LayerMask.NameToLayer ("ClearSight"));
 		score.GiveFlagEvery = 300;
 
-		GameObject t = Panel ("Title");
-		title = t.AddComponent<TitleMenuOverlay> ();
-		title.storyButton = Button<SpriteButton> (t, -0.6f, 0.3f);
-		title.survivalButton = Button<SpriteButton> (t, 0.6f, 0.3f);
-		title.survivalModeLocked = Button<SpriteButton> (t, 0.6f, -0.1f);
-		title.androidButton = Button<SpriteButton> (t, -0.6f, -0.7f);
-		title.appleButton = Button<SpriteButton> (t, 0.6f, -0.7f);
+		title = MenuScene.Title (Panel ("Title"));
 
 		GameObject fw = new GameObject ("FirstTimeSurvivalWorld");
 		fw.AddComponent<FirstTimeSurvivalModeScreen> ().rotationHandle = Part (fw, "Turntable");
