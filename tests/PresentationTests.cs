@@ -303,7 +303,7 @@ public class PresentationTests : GameTest
 	}
 
 	[Fact]
-	public void J28_EachScreenEnteredPlaysItsMusicAndTheDeathPlaysItsEffect ()
+	public void J28_EachScreenEnteredPlaysItsMusicAndTheDeathAndAnimationEventsPlayTheirEffects ()
 	{
 		SoundEffects fx = null;
 		SoundMusic music = null;
@@ -336,6 +336,18 @@ public class PresentationTests : GameTest
 		Assert.Same (music.CutsceneOverwhelmedMusic, track ().clip);
 		Assert.True (track ().isPlaying);
 		Assert.Contains (So.und.GetComponents<AudioSource> (), source => source.clip == fx.levelCompleteDied && source.isPlaying);
+
+		// A clip event naming TriggerSound hands its AudioClip to AnimationSoundTrigger.
+		AudioClip growl = AudioClip.Create ("growl", 5f);
+		AnimationClip roar = AnimationClip.Create ("Roar", 1f);
+		roar.AddEvent (new AnimationEvent { time = 0.5f, functionName = "TriggerSound", objectReferenceParameter = growl });
+		var roaring = new GameObject ("Roaring");
+		roaring.AddComponent<AnimationSoundTrigger> ();
+		Animation animation = roaring.AddComponent<Animation> ();
+		animation.AddClip (roar, "Roar");
+		animation.Play ("Roar");
+		Seconds (1f);
+		Assert.Contains (So.und.GetComponents<AudioSource> (), source => source.clip == growl && source.isPlaying);
 		Assert.Empty (Engine.Exceptions);
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy animation (UnityEngine): Animation, AnimationState, AnimationClip, AnimationEvent, WrapMode, PlayMode, TrackedReference. Clips carry only a length and their events; playing advances state time each frame and sends the events passed to the animated object.
+// Stand-in for the Unity engine's legacy animation (UnityEngine): Animation, AnimationState, AnimationClip, AnimationEvent, WrapMode, PlayMode, TrackedReference. Clips carry only a length and their events; playing advances state time each frame and sends the events passed to the animated object, with their object parameter.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,6 +63,7 @@ namespace UnityEngine
 	{
 		public float time;
 		public string functionName;
+		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object
@@ -234,7 +235,7 @@ namespace UnityEngine
 		{
 			if (!enabled)
 				return;
-			List<string> passed = new List<string>();
+			List<AnimationEvent> passed = new List<AnimationEvent>();
 			foreach (AnimationState s in states)
 			{
 				if (!s.enabled)
@@ -244,13 +245,13 @@ namespace UnityEngine
 				if (s.clip != null)
 					foreach (AnimationEvent e in s.clip.events)
 						if (e.time > from && e.time <= s.time)
-							passed.Add(e.functionName);
+							passed.Add(e);
 				bool once = s.wrapMode == WrapMode.Once || s.wrapMode == WrapMode.Default;
 				if (once && (s.speed < 0f ? s.time <= 0f : s.time >= s.length))
 					StopState(s);
 			}
-			foreach (string name in passed)
-				gameObject.SendMessage(name, SendMessageOptions.DontRequireReceiver);
+			foreach (AnimationEvent e in passed)
+				gameObject.SendMessage(e.functionName, e.objectReferenceParameter, SendMessageOptions.DontRequireReceiver);
 		}
 
 		internal override void OnEngineCloned(Component source, Func<Object, Object> remap)
