@@ -36,8 +36,8 @@ public class VerminAttackMove : BaseMove {
     protected override void CompletedMove()
     {
         InvokeManager.Remove(new System.Action(PauseAfterDigging));
-        ObjectPoolManager.createPooled(ExitStrategy.gameObject,transform.position.FlatY(),Quaternion.identity);
         base.CompletedMove();
+        ObjectPoolManager.createPooled(ExitStrategy.gameObject,transform.position.FlatY(),Quaternion.identity);
     }
 
     public override bool CanSupercede(BaseMove isThisJumpable)

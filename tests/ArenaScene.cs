@@ -21,6 +21,7 @@ class ArenaScene
 	public tk2dTextMesh bestSurvivalText;
 	public ArenaController arena;
 	public SpawnBox spawnBox;
+	public VerminEmergeMove emerge;
 	public Player player;
 	public readonly Dictionary<ArenaController.ArenaNumber, Wave> waves = new Dictionary<ArenaController.ArenaNumber, Wave> ();
 	public readonly Dictionary<MobDirector.EnemyType, BaseUnit> enemies = new Dictionary<MobDirector.EnemyType, BaseUnit> ();
@@ -217,7 +218,9 @@ class ArenaScene
 	{
 		GameObject a = new GameObject ("Arena");
 		MovementTarget walk = Prefab<MovementTarget> ("MoveMarker");
-		VerminEmergeMove emerge = Prefab<VerminEmergeMove> ("EmergeMarker");
+		emerge = Prefab<VerminEmergeMove> ("EmergeMarker");
+		emerge.gameObject.AddComponent<DamagePayload> ();
+		Detector (emerge.gameObject, 12f, "OnEnemyEnter", "OnEnemyExit"); // the shock wave
 		var worlds = new GameObject[(int)ArenaController.ArenaNumber.EndlessModeLevel + 1];
 		for (int level = 0; level < worlds.Length; level++)
 		{

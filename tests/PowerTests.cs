@@ -120,6 +120,29 @@ public class PowerTests : GameTest
 	}
 
 	[Fact]
+	public void J15_VerminsRevengeLeftToRunOutEmergesOnceAndItsShockWaveHurtsEachEnemyOnce ()
+	{
+		PlayerPrefs.SetInt ("POWER-VerminsRevenge", 1);
+		VerminAttackMove dig = PowerScene.Move<VerminAttackMove> (1f);
+		PowerScene scene = PowerScene.Load (Arena.Arena1, StylesUnlocks.VerminsRevenge, KeyCode.Alpha5, dig);
+		ArenaScene arena = scene.arena;
+		dig.ExitStrategy = arena.emerge;
+		dig.invincibleDuringMove = arena.emerge.invincibleDuringMove = true; // underground, out of reach
+		arena.AddShot (Arena.Arena1, Enemy.StrongHorn, 2, true);
+		var moves = new List<string> ();
+		Messenger<CombatEvents, BaseMove>.addListener (CombatEvents.OnVerbStarted, move => moves.Add (move.GetType ().Name));
+		arena.Play ();
+		Seconds (5f);
+		Vector3 spot = arena.player.transform.position.FlatY ();
+		Engine.PressKey (KeyCode.Alpha5);
+		Seconds (4f); // no spot is clicked while the dig slows the game
+		Assert.True ((arena.player.transform.position - spot).magnitude < 0.1f, arena.player.transform.position.ToString ()); // up where she dug
+		Assert.Equal (new[] { "VerminAttackMove", "VerminEmergeMove" }, moves);
+		Assert.Equal (new[] { 2, 2 }, arena.Active (Enemy.StrongHorn).Select (horn => horn.GetComponent<Health> ().GetHealth ()));
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void J16_SurvivalRunsEndlessMagazinesAndDeathShowsTheScoresAndKeepsTheBest ()
 	{
 		PlayerPrefs.SetInt ("SURVIVAL_UNLOCKED", 1);
