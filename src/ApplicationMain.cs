@@ -50,7 +50,7 @@ public class ApplicationMain : MonoBehaviour
 	void Update ()
 	{
 		// Capture the game world
-		if ( Input.GetKey(KeyCode.S) )
+		if ( Input.GetKeyDown(KeyCode.S) )
 		{
 			string path = Application.persistentDataPath + "/ObtaLinScreenShot" + ( (int)Time.realtimeSinceStartup ).ToString() + ".png";
 			Application.CaptureScreenshot( path, 2 );

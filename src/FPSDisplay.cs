@@ -52,8 +52,9 @@ public class FPSDisplay : MonoBehaviour
             {
                 Debug.Log (string.Format("Width: {0}, Height: {1}, Hz: {2}", resAv.width, resAv.height, resAv.refreshRate));
             }
-            // Scheduled whether or not the readout starts visible.
-            InvokeManager.Add (CheckShouldAdaptFrameRate, 1f, true);
+            // Scheduled only while the readout is visible, as the F toggle does, since only then is the average kept.
+            if (renderer.enabled)
+                InvokeManager.Add (CheckShouldAdaptFrameRate, 1f, true);
         }
 	}
 	
@@ -98,7 +99,7 @@ public class FPSDisplay : MonoBehaviour
             resIndex = Mathf.Clamp (resIndex -1, 0, count-1);
             Resolution lowRes = supportedResolutions[resIndex];
             if (currentRes.width != lowRes.width
-                    && currentRes.height != lowRes.height)
+                    || currentRes.height != lowRes.height || currentRes.refreshRate != lowRes.refreshRate)
             {
                 Debug.Log (string.Format("Resolution decreased: Width: {0}, Height: {1}, Hz: {2}", lowRes.width, lowRes.height, lowRes.refreshRate));
                 Screen.SetResolution (lowRes.width, lowRes.height, true, lowRes.refreshRate);
@@ -130,12 +131,12 @@ public class FPSDisplay : MonoBehaviour
         }
         if (resIndex >= 0) // current res was found
         {
-            // At the last entry the clamp returns the same index, so widths match and nothing is
+            // At the last entry the clamp returns the same index, so the modes match and nothing is
             // set.
             resIndex = Mathf.Clamp (resIndex + 1, 0, count - 1);
             Resolution lowRes = supportedResolutions[resIndex];
             if (currentRes.width != lowRes.width
-                    && currentRes.height != lowRes.height)
+                    || currentRes.height != lowRes.height || currentRes.refreshRate != lowRes.refreshRate)
             {
                 Debug.Log (string.Format("Resolution increased: Width: {0}, Height: {1}, Hz: {2}", lowRes.width, lowRes.height, lowRes.refreshRate));
                 Screen.SetResolution (lowRes.width, lowRes.height, true, lowRes.refreshRate);
@@ -151,6 +152,7 @@ public class FPSDisplay : MonoBehaviour
             renderer.enabled = viewerCamera.enabled = !renderer.enabled;
             if (renderer.enabled)
             {
+                lastTime = Time.realtimeSinceStartup;
                 InvokeManager.Add(AverageReadOutUpdate, 1f, true);
                 if (Application.platform == RuntimePlatform.Android)
                     InvokeManager.Add (CheckShouldAdaptFrameRate, 1f, true);

@@ -60,6 +60,7 @@ public class KeyCodeListener : MonoBehaviour
                         }
 
                     }
+                    else _patterns[pattern] = 0;
                 }
                 if (!foundMatch)
                 {

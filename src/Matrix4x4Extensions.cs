@@ -1,11 +1,11 @@
 /*
- * Extension helpers that read translation, axes and rotation from a Matrix4x4.
+ * Extension helpers that read translation, axes and rotation from a Matrix4x4, and set translation and rotation in it.
  */
 using UnityEngine;
 
 public static class Matrix4x4Extensions
 {
-	public static void setPosition( this Matrix4x4 mat, Vector3 pos )
+	public static void setPosition( ref this Matrix4x4 mat, Vector3 pos )
 	{
 		mat.SetTRS( pos, mat.rotation(), mat.scale() );
 	}
@@ -21,7 +21,7 @@ public static class Matrix4x4Extensions
 	// assumes no matrix shear
 	public static Vector3 scale( this Matrix4x4 mat )
 	{
-		return new Vector3( mat.m00, mat.m11, mat.m22 );
+		return new Vector3( mat.right().magnitude, mat.up().magnitude, mat.forward().magnitude );
 	}
 
 
@@ -54,7 +54,7 @@ public static class Matrix4x4Extensions
 	}
 
 
-	public static void setRotation( this Matrix4x4 mat, Quaternion rot )
+	public static void setRotation( ref this Matrix4x4 mat, Quaternion rot )
 	{
 		mat = Matrix4x4.TRS( mat.position(), rot, mat.scale() );
 	}

@@ -126,7 +126,7 @@ public class Omniture
 	/// </summary>
 	double DateTimeToUnixTimestamp(DateTime dateTime)
 	{
-		return Math.Round((dateTime - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds);
+		return Math.Round((dateTime - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
     }
 	
 	string DateTimeToOmnitureFormattedTimestamp(DateTime dateTime) {

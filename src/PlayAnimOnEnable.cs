@@ -1,7 +1,7 @@
 /*
- * Restarts the Animation each time the object is enabled and rewinds it on disable. Awake
- * schedules PoolAfter once, after the clip's length, and PoolAfter returns the object through
- * ObjectPoolManager.
+ * Restarts the Animation each time the object is enabled and rewinds it on disable. When
+ * DestroyPooledAfterPlayBack is set, each enable schedules PoolAfter after the clip's length, and
+ * PoolAfter returns the object through ObjectPoolManager.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -16,11 +16,12 @@ public class PlayAnimOnEnable : MonoBehaviour
     void Awake()
     {
         anim = GetComponent<Animation>();
-        InvokeManager.Add(PoolAfter, anim.clip.length);
     }
 
     void OnEnable()
     {
+        if (DestroyPooledAfterPlayBack)
+            InvokeManager.Add(PoolAfter, anim.clip.length);
         StartCoroutine(PlayAnim());
         anim.Play();
     }
@@ -38,6 +39,7 @@ public class PlayAnimOnEnable : MonoBehaviour
 
     void OnDisable()
     {
+        InvokeManager.Remove(PoolAfter);
         anim.Stop();
         anim.Rewind();
     }

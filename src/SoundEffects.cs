@@ -50,7 +50,7 @@ public class SoundEffects : MonoBehaviour
     }
     public void PlayFX(AudioClip clip, float volume, float pitch)
     {
-        So.und.playSound(clip, AudioRolloffMode.Linear, 0.7f, pitch);
+        So.und.playSound(clip, AudioRolloffMode.Linear, volume, pitch);
     }
 
 

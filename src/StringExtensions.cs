@@ -32,7 +32,7 @@ public static class StringExtensions {
 			if( theMessage[charCount] == ' ' ) {
 				int temp = theMessage.Substring( marker, charsPerLine ).IndexOf( "\n" );
 				if( temp != -1 ) {
-					marker = marker + temp + 2;
+					marker = marker + temp + 1;
 					charCount = marker + charsPerLine;
 
 					if( charCount >= theMessage.Length ) {
@@ -40,7 +40,7 @@ public static class StringExtensions {
 					}
 				}
 				else {
-					marker = charCount + 2;
+					marker = charCount + 1;
 					theMessage = theMessage.Remove( charCount, 1 );
 					theMessage = theMessage.Insert( charCount, "\n" );
 					charCount = marker + charsPerLine;
@@ -50,8 +50,13 @@ public static class StringExtensions {
 					}
 				}
 			}
-			else {
+			else if( charCount > marker ) {
 				charCount--;
+			}
+			else {
+				// A word longer than the line is broken at the next space after it.
+				charCount = theMessage.IndexOf( ' ', marker + charsPerLine );
+				endFlag = charCount == -1;
 			}
 		}
 

@@ -1,5 +1,6 @@
 // The rules the menu and arena jobs rest on: overlays open side by side, a screen request made while the screen hides,
-// a request for the loaded scene, and the object pool handing a returned object out again.
+// a request for the loaded scene, the object pool handing a returned object out again, and pooled effects returning
+// after each playback.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -105,6 +106,26 @@ public class FlowRuleTests : GameTest
 		Messenger<HighLevelEvents>.postMessage (HighLevelEvents.OnClearGameplayElements);
 		Assert.Equal (0, ObjectPoolManager.getNumActivePooledObjectsByPrefab (prefab));
 		Assert.False (again.active || other.active);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void APooledEffectReturnsToThePoolAfterEveryPlaybackWhenItsFlagIsSet ()
+	{
+		GameObject pooled = Engine.CreatePrefab ("Puff"), kept = Engine.CreatePrefab ("Glow");
+		foreach (GameObject prefab in new[] { pooled, kept })
+		{
+			prefab.AddComponent<Animation> ().clip = new AnimationClip { length = 1f };
+			prefab.AddComponent<PlayAnimOnEnable> ().DestroyPooledAfterPlayBack = prefab == pooled;
+		}
+		GameObject puff = ObjectPoolManager.createPooled (pooled), glow = ObjectPoolManager.createPooled (kept);
+		Seconds (1.5f);
+		Assert.False (puff.active);
+		Assert.True (glow.active);
+
+		Assert.Same (puff, ObjectPoolManager.createPooled (pooled));
+		Seconds (1.5f);
+		Assert.False (puff.active);
 		Assert.Empty (Engine.Exceptions);
 	}
 }

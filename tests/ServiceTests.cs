@@ -169,10 +169,7 @@ public class ServiceTests : GameTest
 			var debug = new GameObject ("Debug");
 			debug.AddComponent<ApplicationMain> ();
 			debug.AddComponent<GarbageCollectionForcer> ();
-			fps = new GameObject ("FPS").AddComponent<FPSDisplay> ();
-			fps.gameObject.AddComponent<MeshRenderer> ();
-			fps.gameObject.AddComponent<tk2dTextMesh> ();
-			new GameObject ("FPSCamera").AddComponent<Camera> ().transform.parent = fps.transform;
+			fps = FPS ();
 			new GameObject ("Crate").AddComponent<BoxCollider> ();
 			new GameObject ("Ball").AddComponent<Rigidbody> ().gameObject.AddComponent<SphereCollider> ();
 		});
@@ -190,7 +187,22 @@ public class ServiceTests : GameTest
 		Engine.PressKey (KeyCode.C);
 		Frames (2);
 		Assert.Equal (new[] { "Crate collider doesn't have rigidbody Debug" }, Debug.lines.Where (l => l.Contains ("rigidbody")));
+
+		// On Android a readout that starts off keeps no average, so it leaves the resolution alone.
+		Application.platform = RuntimePlatform.Android;
+		Engine.Compose (() => FPS ());
+		Seconds (3f);
+		Assert.Equal (960, Screen.width);
 		Assert.Empty (Engine.Exceptions);
+	}
+
+	static FPSDisplay FPS ()
+	{
+		FPSDisplay fps = new GameObject ("FPS").AddComponent<FPSDisplay> ();
+		fps.gameObject.AddComponent<MeshRenderer> ();
+		fps.gameObject.AddComponent<tk2dTextMesh> ();
+		new GameObject ("FPSCamera").AddComponent<Camera> ().transform.parent = fps.transform;
+		return fps;
 	}
 
 	[Fact]
