@@ -139,10 +139,10 @@ public class ArenaController : MonoBehaviour
 		_pauseQuit = false;
 
 
-		IntroAnimations.transform.ResetToParent ();
 		if (IntroAnimations != null)
 		
 		{
+			IntroAnimations.transform.ResetToParent ();
 			string animName = CurrentLevel.ToString() + "_Intro";
 
 			if (IntroAnimations[animName] != null)
@@ -206,11 +206,12 @@ public class ArenaController : MonoBehaviour
 		if (winning)
 		{
 			SetOutroModels(true);
-			IntroAnimations.transform.ResetToParent();
+			if (IntroAnimations != null)
+				IntroAnimations.transform.ResetToParent();
 			ClearSightTeleporterEffect.SetEmission(true, true);
 			ClearSightTeleporterEffect.Play();
 		}
-		else
+		else if (IntroAnimations != null)
 		{
 			IntroAnimations.transform.position = Player.player.transform.position.FlatY();
 			IntroAnimations.transform.localRotation = Quaternion.identity;
@@ -268,12 +269,12 @@ public class ArenaController : MonoBehaviour
 		string animName = ArenaNumber.Arena1.ToString() + outroSuffix;
 
 
-		if (IntroAnimations[animName] != null)
+		if (IntroAnimations != null && IntroAnimations[animName] != null)
 		{
 			IntroAnimations.Stop(animName);
 			IntroAnimations.Rewind(animName);
 		}
-		else
+		else if (IntroAnimations != null)
 		{
 			IntroAnimations.Stop();
 			IntroAnimations.Rewind();
@@ -282,7 +283,8 @@ public class ArenaController : MonoBehaviour
 
 		ClearSightTeleporterEffect.SetEmission(false, true);
 
-		IntroAnimations.transform.ResetToParent ();
+		if (IntroAnimations != null)
+			IntroAnimations.transform.ResetToParent ();
 
 		SetOutroModels(false);
 	}

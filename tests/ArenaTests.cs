@@ -25,6 +25,17 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
+	public void J6_WithoutIntroAnimationsTheIntroOpensTheFloorAtOnce ()
+	{
+		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
+		scene.arena.IntroAnimations = null; // a scene that holds none
+		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.GamePlay);
+		Frames (2);
+		Assert.True (scene.arena.IsCurrentLevelActive ());
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void J7_FloorClickWalksThePlayerThere ()
 	{
 		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
@@ -134,6 +145,24 @@ public class ArenaTests : GameTest
 		Seconds (4f);
 		Assert.Equal ((int)Arena.Arena2, PlayerPrefs.GetInt ("STORY_LEVEL"));
 		Assert.Equal (new[] { CutSceneStyles.WonLastLevel }, cutScenes);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J12_WithoutIntroAnimationsLeavingTheArenaStillFadesAndEndsTheOutro ()
+	{
+		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
+		scene.arena.IntroAnimations = null; // a scene that holds none
+		var overlays = new List<OverlayName> ();
+		Messenger<OverlayMessage, OverlayName>.addListener (OverlayMessage.RequestOpen, overlays.Add);
+		int outroEnds = 0;
+		Messenger<HighLevelEvents>.addListener (HighLevelEvents.OnEndArenaOutro, () => outroEnds++);
+		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.GamePlay);
+		Seconds (1f);
+		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.MenuWorld); // quit
+		Seconds (3f);
+		Assert.Contains (OverlayName.Fade, overlays);
+		Assert.Equal (1, outroEnds);
 		Assert.Empty (Engine.Exceptions);
 	}
 
