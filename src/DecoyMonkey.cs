@@ -72,6 +72,7 @@ public class DecoyMonkey : MonoBehaviour {
     }
 
     void ClearOut() {
+        InvokeManager.Remove(FadeOut);
         InvokeManager.Remove(ClearOut);
         ObjectPoolManager.destroyPooled(this.gameObject);
     }

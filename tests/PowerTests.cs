@@ -143,6 +143,38 @@ public class PowerTests : GameTest
 	}
 
 	[Fact]
+	public void J15_DecoyClearedWithTheArenaDoesNotCutShortTheNextArenasDecoy ()
+	{
+		PlayerPrefs.SetInt ("POWER-IceApeEscape", 1);
+		IceApeEscape escape = PowerScene.Move<IceApeEscape> (1f);
+		escape.monkeyPrefab = Engine.CreatePrefab ("DecoyMonkey").AddComponent<DecoyMonkey> ();
+		Animation anim = escape.monkeyPrefab.gameObject.AddComponent<Animation> ();
+		anim.clip = AnimationClip.Create ("Decoy", 1.5f);
+		anim.AddClip (anim.clip, "Decoy");
+		escape.monkeyPrefab.DecoyDuration = 20f;
+		PowerScene scene = PowerScene.Load (Arena.Arena1, StylesUnlocks.IceApeEscape, KeyCode.Alpha3, escape);
+		ArenaScene arena = scene.arena;
+		arena.AddShot (Arena.Arena1, Enemy.StrongHorn, 1, true);
+		arena.Play ();
+		Seconds (2f);
+		Engine.PressKey (KeyCode.Alpha3);
+		Seconds (1f);
+		Assert.Equal (1, ObjectPoolManager.getNumActivePooledObjectsByPrefab (escape.monkeyPrefab.gameObject));
+		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.MenuWorld); // quit mid-arena
+		Seconds (3f);
+		Assert.Equal (0, ObjectPoolManager.getNumActivePooledObjectsByPrefab (escape.monkeyPrefab.gameObject));
+		arena.Play (); // the arena again
+		Seconds (2f);
+		Engine.PressKey (KeyCode.Alpha3);
+		Seconds (1f);
+		Assert.Equal (1, ObjectPoolManager.getNumActivePooledObjectsByPrefab (escape.monkeyPrefab.gameObject));
+		Seconds (12f); // past the first decoy's time, within the second's
+		Assert.Equal (1, ObjectPoolManager.getNumActivePooledObjectsByPrefab (escape.monkeyPrefab.gameObject));
+		Assert.True (arena.player.MonkeyStateModel.gameObject.active);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void J16_SurvivalRunsEndlessMagazinesAndDeathShowsTheScoresAndKeepsTheBest ()
 	{
 		PlayerPrefs.SetInt ("SURVIVAL_UNLOCKED", 1);
