@@ -5,7 +5,7 @@ public class BaseMove : MonoBehaviour {
 
 	public AudioClip PlaySoundAtStart;
 	internal float completionFraction { 
-		get { return Mathf.Clamp01( (Time.time - startTime)/MoveDuration ); }
+		get { return Mathf.Clamp01( (Time.time - startTime)/(MoveDuration*Player.player.rigidbody.mass) ); }
 	}
 
 	public float MoveDuration = 2f;

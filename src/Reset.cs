@@ -22,4 +22,8 @@ public class Reset : MonoBehaviour {
 			rigidbody.Sleep();
 	}
 
+	void OnDestroy() {
+		Messenger<MessageType>.removeListener( MessageType.OnReset, OnReset );
+	}
+
 }
