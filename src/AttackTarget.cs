@@ -29,6 +29,7 @@ public class AttackTarget : BaseMove {
 	}
 
 	protected override void OnDisable () {
+		Messenger<EnemyEvents,BaseUnit>.removeListener( EnemyEvents.OnEnemyDied, OnEnemyDied);
 		base.OnDisable();
 	}
 	

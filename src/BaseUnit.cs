@@ -116,7 +116,7 @@ public class BaseUnit : Pawn
 
     private void FixedUpdate()
     {
-        _knockBackEndPos = Model.transform.position;
+        if (!_isInKnockBack) _knockBackEndPos = Model.transform.position;
         if (IsAttacking() && FlockUnit.IsInAFlock() && !FlockUnit.MyFlock.AttackInDirectionOfFlock() && LockOnAttackRotationSpeed > 0)
         {
             Vector3 ppos = Player.player.transform.position;
@@ -621,10 +621,10 @@ public class BaseUnit : Pawn
         const float slowDownFraction = 0.05f;
         const float lenianceWindow = 3f;
         float gameTimeLenianceWindow = lenianceWindow * slowDownFraction;
-        Messenger<CombatEvents, BaseMove>.addListener(CombatEvents.OnVerbStarted, OnVerbStarted);
-        Messenger<CombatEvents, StylesUnlocks>.addListener(CombatEvents.OnSpecialStarted, CancelWithSpecial);
         if (!GamePlayUI.instance.IsPopupLockedOut())
         {
+            Messenger<CombatEvents, BaseMove>.addListener(CombatEvents.OnVerbStarted, OnVerbStarted);
+            Messenger<CombatEvents, StylesUnlocks>.addListener(CombatEvents.OnSpecialStarted, CancelWithSpecial);
             GamePlayCamera.cam.StartCoroutine("PeekAtPosition", Model.transform.position);
             SlowMo.StopSlow();
             GamePlayUI.PopupText("DASH!!!");

@@ -28,7 +28,7 @@ public class Frozen : MonoBehaviour
 		Messenger<CombatEvents, BaseMove>.addListener(CombatEvents.OnVerbQueued, OnDash);
 
         rigidbody.mass = freezeSpeedSlowdownFactor;
-        InvokeManager.Add(Unfreeze, 6.0f);
+        InvokeManager.Add(Unfreeze, freezeDuration);
         isFrozen = true;
         iceCube.enabled = true;
         Messenger<EnemyEvents>.postMessage(EnemyEvents.OnFreezePlayer);

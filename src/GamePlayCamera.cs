@@ -51,6 +51,11 @@ public class GamePlayCamera : MonoBehaviour {
 
     }
 
+    void OnDestroy()
+    {
+        Destroy(fakeShakeHandle);
+    }
+
     void Start()
     {
         cameraOffsetAtStart = TargetGameplayPos.localPosition;
@@ -100,7 +105,7 @@ public class GamePlayCamera : MonoBehaviour {
         Quaternion desiredCamRotation = Quaternion.LookRotation(Player.player.Model.transform.position.FlatY() + (Player.player.IsMoving() ? Player.player.transform.forward.FlatY() * 2 : Vector3.zero) - transform.position, Vector3.up);
 
         float speedForAngle = Vector3.Dot(transform.forward.FlatY().normalized, (desiredCamPosition - transform.position).FlatY());
-		speedForAngle = Mathf.Clamp01(speedForAngle / 10);
+		speedForAngle = Mathf.Clamp(speedForAngle / 10, -1f, 1f);
         speedForAngle = (speedForAngle + 1) * .5f;
         speedForAngle = Mathf.SmoothStep(0, 1, speedForAngle);
         float positionTime = Mathf.Lerp(1f, 4f, speedForAngle);

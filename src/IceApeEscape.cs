@@ -84,6 +84,7 @@ public class IceApeEscape : BaseMove
         {
             slashEnemies[i].InterruptAttack();
             Player.player.Model.RotateBy(Vector3.up*6, waitTime *0.5f, 0, iTween.EaseType.easeInOutCubic);
+            yield return new WaitForSeconds(waitTime);
         }
         yield return null;
     }

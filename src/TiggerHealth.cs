@@ -39,7 +39,7 @@ public class TiggerHealth : Health
 	
 	internal override void Hurt (DamagePayload damage)
 	{
-		NormalifyTheTigger();
+		StartCoroutine("NormalifyTheTigger");
 		if (damage.Damage == -1)
 		{
 			if (health != 2) base.Hurt(damage);

@@ -23,7 +23,7 @@ public class VerminAttackMove : BaseMove {
         var pathToCover = new Vector3[2]{player.transform.position.FlatY()+Vector3.up*4,player.transform.position.FlatY()};
         player.gameObject.MoveTo(pathToCover,burrowTime*0.5f,0.0f,EaseType.linear);
         player.Model.RotateBy(Vector3.right*0.5f,burrowTime*0.5f,0.0f,EaseType.linear);
-        player.gameObject.MoveTo(player.transform.position.FlatY()+Vector3.down*3,burrowTime*0.5f,MoveDuration*0.5f,EaseType.easeInCubic);
+        player.gameObject.MoveTo(player.transform.position.FlatY()+Vector3.down*3,burrowTime*0.5f,burrowTime*0.5f,EaseType.easeInCubic);
         player.Model.RotateBy(Vector3.up*3,burrowTime*0.5f,burrowTime*0.5f,EaseType.easeInCubic);
         InvokeManager.Add(new System.Action(PauseAfterDigging),burrowTime);
     }
