@@ -159,6 +159,7 @@ public class FlockManager : MonoBehaviour
 
 	private void removeFlock(MobDirector.EnemyType flockerType, Flock flockToRemove)
     {
+        if(!this.flocks.ContainsKey(flockerType)) return;
         var flocksOfType = this.flocks[flockerType];
         if(flocksOfType.Contains(flockToRemove))
         {

@@ -14,6 +14,12 @@ public class IceApeFlock : Flock
         Messenger<EnemyEvents>.addListener(EnemyEvents.OnUnFreezePlayer, OnFreezePlayer);
         base.OnEnable();
     }
+    protected override void OnDisable()
+    {
+        Messenger<EnemyEvents>.removeListener(EnemyEvents.OnFreezePlayer, OnFreezePlayer);
+        Messenger<EnemyEvents>.removeListener(EnemyEvents.OnUnFreezePlayer, OnFreezePlayer);
+        base.OnDisable();
+    }
 
     void OnFreezePlayer()
     {

@@ -172,7 +172,7 @@ public class MobDirector : MonoBehaviour {
 		if (singleton.MaxEnemies < enemyShot.numberToSpawn) {
 			Debug.Log("Warning: enemies in wave exceed number of enemies allowed, EVER. This wave will halt all others.");
 		}
-		return SlotsLeft > enemyShot.numberToSpawn;
+		return SlotsLeft >= enemyShot.numberToSpawn;
 	}
 	
 	public static bool CanSpawnNewMob() {

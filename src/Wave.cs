@@ -226,7 +226,7 @@ public class Wave : MonoBehaviour
 			}
 			else
 			{
-				overflowShots.PushFront(orderedShots.Pop());
+				overflowShots.PushFront(orderedShots.PopFront());
 				Messenger<EnemyEvents, BaseUnit>.addListener(EnemyEvents.OnEnemyDeSpawned, OnEnemyDespawned);
 			}
 

@@ -36,6 +36,37 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
+	public void J6_AShotAsLargeAsTheEnemyLimitSpawns ()
+	{
+		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
+		MobDirector.singleton.MaxEnemies = 2;
+		scene.AddShot (Arena.Arena1, Enemy.StrongHorn, 2, true);
+		scene.Play ();
+		Seconds (1f);
+		Assert.Equal (2, scene.Active (Enemy.StrongHorn).Count);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J6_AShotThatDoesNotFitSpawnsBeforeTheShotsQueuedAfterIt ()
+	{
+		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
+		MobDirector.singleton.MaxEnemies = 2;
+		scene.AddShot (Arena.Arena1, Enemy.StrongHorn, 1, false);
+		scene.AddShot (Arena.Arena1, Enemy.IceApe, 2, false);
+		scene.AddShot (Arena.Arena1, Enemy.Dummy, 2, true);
+		scene.Play ();
+		Seconds (4f);
+		Assert.Empty (scene.Active (Enemy.IceApe));
+		for (int i = 0; i < 3; i++) scene.Hit (scene.Active (Enemy.StrongHorn)[0]);
+		Seconds (4f);
+		Assert.Empty (scene.Active (Enemy.StrongHorn));
+		Assert.Equal (2, scene.Active (Enemy.IceApe).Count);
+		Assert.Empty (scene.Active (Enemy.Dummy));
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void J7_FloorClickWalksThePlayerThere ()
 	{
 		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
