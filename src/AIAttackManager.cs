@@ -53,8 +53,8 @@ public class AIAttackManager : MonoBehaviour {
 
     private void OnEnemyDied(BaseUnit deadFred){
         listOfActiveEnemies.RemoveUnique(deadFred);
-        listOfNearbyEnemies.RemoveUnique(deadFred);
         OnEnemyExit(deadFred.gameObject);
+        listOfNearbyEnemies.RemoveUnique(deadFred);
     }
 
 

@@ -141,7 +141,7 @@ public class Flock : MonoBehaviour
 		var dist1 = (a.transform.position - this.searchPos).sqrMagnitude;
 		var dist2 = (b.transform.position - this.searchPos).sqrMagnitude;
 		
-		return (int)Mathf.Sign(dist1 - dist2);
+		return dist1.CompareTo(dist2);
 	}
 
 	internal virtual void UpdateFlockPosition(float masterAngle, int siblingNumber, int numSiblings)
@@ -200,7 +200,7 @@ public class Flock : MonoBehaviour
 
 			if(Quaternion.Angle(targetRotation, this.transform.rotation) > .2f)
 			{
-				var updatedRotation = Quaternion.RotateTowards(this.transform.rotation, targetRotation, Time.fixedDeltaTime*flockRotateToFaceSpeed);
+				var updatedRotation = Quaternion.RotateTowards(this.transform.rotation, targetRotation, Time.deltaTime*flockRotateToFaceSpeed);
 				this.rigidbody.MoveRotation(updatedRotation);
 			}
 		}

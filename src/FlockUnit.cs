@@ -213,7 +213,7 @@ public class FlockUnit : MonoBehaviour
         Quaternion rotationTo = toSlot.magnitude > 0.1f ? Quaternion.Slerp(flockSlotTarget.transform.rotation, Quaternion.LookRotation(toSlot.FlatY(), Vector3.up), Mathf.Clamp01(distFrac - 1f))
             : flockSlotTarget.transform.rotation;
 
-        transform.rotation = Quaternion.RotateTowards(transform.rotation, rotationTo, unit.RotateToFaceSpeed * Time.fixedDeltaTime);
+        transform.rotation = Quaternion.RotateTowards(transform.rotation, rotationTo, unit.RotateToFaceSpeed * Time.deltaTime);
     }
 
 

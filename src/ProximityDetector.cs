@@ -85,7 +85,7 @@ public class ProximityDetector : MonoBehaviour {
 	}
 
 	void OnEnable() {
-		allProximityDetectors.Add( this );
+		allProximityDetectors.AddUnique( this );
 	}
 	/**
 		 * This not only tidies up but it stops the errors from occuring if you
