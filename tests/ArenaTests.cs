@@ -25,17 +25,6 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void J6_WithoutIntroAnimationsTheIntroOpensTheFloorAtOnce ()
-	{
-		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
-		scene.arena.IntroAnimations = null; // a scene that holds none
-		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.GamePlay);
-		Frames (2);
-		Assert.True (scene.arena.IsCurrentLevelActive ());
-		Assert.Empty (Engine.Exceptions);
-	}
-
-	[Fact]
 	public void J6_AShotAsLargeAsTheEnemyLimitSpawns ()
 	{
 		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
@@ -180,7 +169,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void J12_WithoutIntroAnimationsLeavingTheArenaStillFadesAndEndsTheOutro ()
+	public void J12_WithoutIntroAnimationsTheIntroOpensTheFloorAtOnceAndLeavingStillFadesAndEndsTheOutro ()
 	{
 		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
 		scene.arena.IntroAnimations = null; // a scene that holds none
@@ -189,6 +178,8 @@ public class ArenaTests : GameTest
 		int outroEnds = 0;
 		Messenger<HighLevelEvents>.addListener (HighLevelEvents.OnEndArenaOutro, () => outroEnds++);
 		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.GamePlay);
+		Frames (2);
+		Assert.True (scene.arena.IsCurrentLevelActive ());
 		Seconds (1f);
 		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.MenuWorld); // quit
 		Seconds (3f);
