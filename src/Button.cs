@@ -22,7 +22,7 @@ public class Button : AbstractInput {
 		boxCol = GetComponentInChildren<BoxCollider>();
 		sphereCol = GetComponentInChildren<SphereCollider>();
 		if ( boxCol != null ) {
-			originalSize = boxCol.bounds;
+			originalSize = new Bounds( boxCol.center, boxCol.size );
 		}
 		if ( sphereCol != null ) {
 			originalRadius = sphereCol.radius;

@@ -240,9 +240,12 @@ public class CutSceneScreen : AbstractScreen
 			SoundEffects.Instance.PlayFX(SmokePuffSound, 1.0f, UnityEngine.Random.Range(0.8f,  1.2f) );
 		}
 		
-		GameObject pooled = ObjectPoolManager.createPooled(SmokePuff.gameObject, character.transform.position, SmokePuff.transform.rotation);
-		pooled.layer = base.gameObject.layer;
-		pooled.GetComponent<ParticleSystem>().PlayAndRemovePooledEffect(true);
+		if(usePuff)
+		{
+			GameObject pooled = ObjectPoolManager.createPooled(SmokePuff.gameObject, character.transform.position, SmokePuff.transform.rotation);
+			pooled.layer = base.gameObject.layer;
+			pooled.GetComponent<ParticleSystem>().PlayAndRemovePooledEffect(true);
+		}
 	}
 	
 	void OnButtonClicked(Button b)
@@ -284,6 +287,9 @@ public class CutSceneScreen : AbstractScreen
 			
 			if(currTextPage == 0)
 			{
+				Messenger<HighLevelEvents>.removeListener( HighLevelEvents.OnEndCutScene, OnFinishIntroCutScene);
+				Messenger<HighLevelEvents>.removeListener( HighLevelEvents.OnEndCutScene, OnFinishCutSceneSinglePlayerComplete);
+				Messenger<HighLevelEvents>.removeListener( HighLevelEvents.OnEndCutScene, OnFinishCutSceneRepeatLevel);
 				Messenger<HighLevelEvents>.removeListener( HighLevelEvents.OnEndCutScene, OnFinishCutSceneNextLevel);
 				Messenger<ScreenMessage, ScreenName>.postMessage(ScreenMessage.Request, ScreenName.MenuWorld);
 				return;

@@ -31,7 +31,7 @@ public class ScrollingButton : Button
 		}
 		boxCol.center = bounds.center - transform.position;
 		boxCol.size = bounds.size;
-		originalSize = boxCol.bounds;
+		originalSize = new Bounds(boxCol.center, boxCol.size);
 		
 		_lastYPos = transform.position.y;
 		
@@ -181,7 +181,7 @@ public class ScrollingButton : Button
 		}
 		
 		iTween.Stop(gameObject);
-		StopCoroutine("MoveAfterFrame");
+		StopAllCoroutines();
 		StartCoroutine(MoveAfterFrame(Vector3.up*moveDelta, Mathf.Abs(time), 0f, EaseType.linear));
 	}
 	
@@ -203,7 +203,7 @@ public class ScrollingButton : Button
 		
 		HelpSubPage firstHyperScrollLink = (from n in subPages.Cast<HelpSubPage>()
 										where n.helpPageType == hyperScrollLink
-										orderby n.transform.position.y
+										orderby n.transform.position.y descending
 										select n).FirstOrDefault();
 		
 		//get the visual top

@@ -215,6 +215,57 @@ public class PresentationTests : GameTest
 	}
 
 	[Fact]
+	public void J5_LeavingTheStoryEndByPrevDropsItsEndHandlerSoTheNextCutSceneEndsAlone ()
+	{
+		CutSceneScreen screen = null;
+		Camera cam = null;
+		Engine.Compose (() =>
+		{
+			App ();
+			ComposeArena (Arena.Arena5);
+			screen = ComposeCutScene (out cam);
+		});
+		List<ScreenName> entered = EnteredScreens ();
+		int completed = 0;
+		Messenger<HighLevelEvents>.addListener (HighLevelEvents.OnCompletedSinglePlayer, () => completed++);
+		Frames (1);
+
+		Messenger<HighLevelEvents, CutSceneStyles>.postMessage (HighLevelEvents.OnBeginCutScene, CutSceneStyles.CompletedStory);
+		Seconds (3f);
+		ClickOn (cam, screen.prevButton);
+		Seconds (1f);
+		Messenger<HighLevelEvents, CutSceneStyles>.postMessage (HighLevelEvents.OnBeginCutScene, CutSceneStyles.IntroFromMenu);
+		Seconds (3f);
+		ClickOn (cam, screen.skipButton);
+		Seconds (1f);
+
+		Assert.Equal (new[] { ScreenName.CutScene, ScreenName.MenuWorld, ScreenName.CutScene, ScreenName.GamePlay }, entered);
+		Assert.Equal (0, completed);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J5_AScaledButtonGetsItsColliderSizeBackAfterAClick ()
+	{
+		CutSceneScreen screen = null;
+		Camera cam = null;
+		Engine.Compose (() =>
+		{
+			App ();
+			ComposeArena (Arena.TutorialLevel);
+			screen = ComposeCutScene (out cam);
+			screen.nextButton.transform.localScale = new Vector3 (2f, 2f, 1f);
+		});
+		Frames (1);
+		Messenger<HighLevelEvents, CutSceneStyles>.postMessage (HighLevelEvents.OnBeginCutScene, CutSceneStyles.IntroFromMenu);
+		Seconds (3f);
+
+		ClickOn (cam, screen.nextButton);
+		Assert.Equal (new Vector3 (0.3f, 0.3f, 0.3f), ((BoxCollider)screen.nextButton.collider).size);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void TextModelLoadsEveryFileAndFindsTheRowOfEveryKeyTheJobsAskFor ()
 	{
 		ArenaController arena = null;
