@@ -1,7 +1,8 @@
 /*
  * Rescales a sprite on each GUILayoutEvents.Changed message, writing the tk2dSprite scale when
  * that component exists and the transform scale otherwise; both axes come from the scale captured
- * in Awake.
+ * in Awake, and an axis whose scaleX or scaleY flag is off keeps its captured scale. The listener
+ * added in Awake is removed in OnDestroy.
  */
 using UnityEngine;
 
@@ -27,12 +28,16 @@ public class GUISpriteScale : MonoBehaviour {
 		float x = defaultScale.y * GUILayoutManager.Instance.aspectRatio;
 		float y = defaultScale.y;
 
-		Vector3 localScale = new Vector3( x, y, 1f ) * 2;
+		Vector3 localScale = new Vector3( scaleX ? x * 2 : defaultScale.x, scaleY ? y * 2 : defaultScale.y, 2f );
 
 		if ( sprite == null ) {
 			transform.localScale = localScale;
 		}else {
 			sprite.scale = localScale;
 		}
+	}
+
+	private void OnDestroy() {
+		Messenger<GUILayoutEvents>.removeListener( GUILayoutEvents.Changed, OnScreenChanged );
 	}
 }

@@ -407,7 +407,8 @@ public class PresentationTests : GameTest
 	{
 		Camera cam = null;
 		GUISpritePosition corner = null;
-		tk2dSprite backdrop = null;
+		tk2dSprite backdrop = null, column = null;
+		GUISpriteScale gone = null;
 		Engine.Compose (() =>
 		{
 			var go = new GameObject ("HUDCamera");
@@ -424,7 +425,15 @@ public class PresentationTests : GameTest
 			backdrop.transform.parent = go.transform;
 			backdrop.scale = new Vector3 (0.5f, 0.5f, 1f);
 			backdrop.gameObject.AddComponent<GUISpriteScale> ();
+			column = new GameObject ("Column").AddComponent<tk2dSprite> ();
+			column.transform.parent = go.transform;
+			column.scale = new Vector3 (0.5f, 0.5f, 1f);
+			column.gameObject.AddComponent<GUISpriteScale> ().scaleX = false;
+			gone = new GameObject ("Gone").AddComponent<GUISpriteScale> ();
 		});
+		UnityEngine.Object.Destroy (gone.gameObject);
+		Frames (1);
+		Vector3 goneScale = gone.transform.localScale;
 
 		// Authored on a 1024x768 screen: 128 px from the right edge and 76.8 px from the top, which scale with the height.
 		foreach (int[] size in new[] { new[] { 960, 640 }, new[] { 1280, 720 } })
@@ -437,7 +446,9 @@ public class PresentationTests : GameTest
 			Assert.Equal (size[1] - 76.8f * heightRatio, at.y, 2);
 			Assert.Equal (2f * 0.5f * cam.aspect, backdrop.scale.x, 4);
 			Assert.Equal (1f, backdrop.scale.y, 4);
+			Assert.Equal (new Vector3 (0.5f, 1f, 2f), column.scale);
 		}
+		Assert.Equal (goneScale, gone.transform.localScale);
 		Assert.Empty (Engine.Exceptions);
 	}
 }
