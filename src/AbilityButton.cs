@@ -144,7 +144,7 @@ public class AbilityButton : Button
             }
         }
 
-        Messenger<HighLevelEvents>.addListener(HighLevelEvents.OnPauseQuitGame, OnPauseQuitGame);
+        Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnPauseQuitGame, OnPauseQuitGame);
         Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnClearGameplayElements, OnReset);
 
         Messenger<ScoreEvents, ClearSightIncrement>.removeListener(ScoreEvents.OnClearSightIncrement, OnClearSightIncrement);

@@ -87,6 +87,7 @@ public class ChainText : MonoBehaviour
 
         if (_textChild != null)
         {
+            iTween.Stop(_textChild.gameObject);
             _textChild.transform.localScale = Vector3.one;
 		    // Colour ramps with the count: combonum / 5 gives 0.2 at x1 and 1.0 at x5, and
 		    // Color.Lerp clamps, so x8 also shows MaxColor.

@@ -208,7 +208,9 @@ public class GamePlayUI : MonoBehaviour {
 	
 	void OnBeginArenaOutro() {
 		
-		OnVerbInterrupted(null);
+		if(timeFreezeBackDrop != null) {
+			OnVerbInterrupted(null);
+		}
 		
 		Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnPauseGameplay, OnPauseGameplay);
 		Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnUnpauseGameplay, OnUnpauseGameplay);

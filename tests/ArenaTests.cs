@@ -125,6 +125,26 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
+	public void J10_ANewComboRightAfterADropKeepsItsCountOnScreen ()
+	{
+		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
+		scene.AddShot (Arena.Arena1, Enemy.StrongHorn, 1, true);
+		scene.Play ();
+		Seconds (4f);
+		bool dropped = false;
+		Messenger<ScoreEvents>.addListener (ScoreEvents.OnComboDropped, () => dropped = true);
+		BaseUnit horn = scene.Active (Enemy.StrongHorn)[0];
+		scene.Hit (horn);
+		for (int i = 0; i < 600 && !dropped; i++) Frames (1);
+		Seconds (0.3f);
+		scene.Hit (horn);
+		Seconds (1.5f);
+		Assert.Equal ("x1", scene.chainText.text);
+		Assert.Equal (1f, scene.chainText.transform.localScale.x, 3);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void J11_EnemyStrikesLowerTheHeartsAndDeathLeadsToTheLostLevelCutScene ()
 	{
 		PlayerPrefs.SetInt ("DASH_PRIVILEGES", 3); // past the dash coaching
@@ -185,6 +205,24 @@ public class ArenaTests : GameTest
 		Seconds (3f);
 		Assert.Contains (OverlayName.Fade, overlays);
 		Assert.Equal (1, outroEnds);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J12_AHudWithoutATimeFreezeBackdropWinsWithoutAnError ()
+	{
+		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
+		scene.ui.timeFreezeBackDrop = null; // a HUD the scene holds without the backdrop, which GamePlayUI allows
+		scene.AddShot (Arena.Arena1, Enemy.StrongHorn, 1, true);
+		var cutScenes = new List<CutSceneStyles> ();
+		Messenger<HighLevelEvents, CutSceneStyles>.addListener (HighLevelEvents.OnBeginCutScene, cutScenes.Add);
+		scene.Play ();
+		Seconds (4f);
+		for (int i = 0; i < 3; i++) scene.Hit (scene.Active (Enemy.StrongHorn)[0]);
+		Seconds (4f);
+		Assert.Equal (new[] { CutSceneStyles.WonLastLevel }, cutScenes);
+		Messenger<ScreenMessage, ScreenName>.postMessage (ScreenMessage.Request, ScreenName.CutScene); // as the cut scene screen asks
+		Seconds (2f);
 		Assert.Empty (Engine.Exceptions);
 	}
 
