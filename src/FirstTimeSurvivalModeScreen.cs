@@ -34,6 +34,6 @@ public class FirstTimeSurvivalModeScreen : AbstractScreen
 			animation.Stop();
 		}
 		
-		iTween.Stop(gameObject);
+		iTween.Stop(rotationHandle);
 	}
 }

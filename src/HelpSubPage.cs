@@ -38,11 +38,11 @@ public class HelpSubPage : MonoBehaviour {
 				m.text = m.text.Replace("LEFTCLICK", "TAP");
 				m.text = m.text.Replace("LEFT CLICK", "TAP");
 				m.text = m.text.Replace("Left Click", "TAP");
-				m.text = m.text.Replace("click", "tap");
-				m.text = m.text.Replace("Click", "Tap");
 				m.text = m.text.Replace("RightClick", "Swipe");
 				m.text = m.text.Replace("RIGHT CLICK", "SWIPE");
 				m.text = m.text.Replace("Right Click or press Space", "Swipe across the screen");
+				m.text = m.text.Replace("click", "tap");
+				m.text = m.text.Replace("Click", "Tap");
 				m.Commit();
 			}
 		}

@@ -88,9 +88,8 @@ public class PressMeHelperText : MonoBehaviour {
 	
 	void OnSpecialStarted(StylesUnlocks style) {
 		
-		StopCoroutine("AttachToStyle");
-		
 		if(style == styleAssociated) {
+			StopCoroutine("AttachToStyle");
 			OnReset();
 		}
 	}

@@ -75,7 +75,7 @@ public class SpriteButton : Button
     protected override void OnInputDragEnter(InputVO e)
     {
         PressText();
-        _sprite.spriteId = GetHoverSpriteID();
+        _sprite.spriteId = GetDownSpriteID();
         base.OnInputDragEnter(e);
     }
 

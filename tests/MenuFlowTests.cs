@@ -109,6 +109,28 @@ public class MenuFlowTests : GameTest
 	}
 
 	[Fact]
+	public void J20_HelpPagesOnMobileSaySwipeForRightClick ()
+	{
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		tk2dTextMesh dash = null, move = null;
+		Engine.Compose (() =>
+		{
+			var page = new GameObject ("Page").AddComponent<HelpSubPage> ();
+			dash = new GameObject ("Dash").AddComponent<tk2dTextMesh> ();
+			dash.transform.parent = page.transform;
+			dash.text = "Right Click or press Space to dash. RightClick an enemy to dash through it.";
+			move = new GameObject ("Move").AddComponent<tk2dTextMesh> ();
+			move.transform.parent = page.transform;
+			move.text = "Click the floor to move.";
+		});
+		Frames (1);
+
+		Assert.Equal ("Swipe across the screen to dash. Swipe an enemy to dash through it.", dash.text);
+		Assert.Equal ("Tap the floor to move.", move.text);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void J21_PKeyPausesContinueResumesQuitGoesToTheMenu ()
 	{
 		MenuScene menu = MenuScene.Start ();

@@ -214,4 +214,24 @@ public class PowerTests : GameTest
 		Assert.Equal (flags.ToString (), scene.flags.text);
 		Assert.Empty (Engine.Exceptions);
 	}
+
+	[Fact]
+	public void J16_BackFromTheFirstTimeSurvivalWorldStopsItsTurntable ()
+	{
+		PlayerPrefs.SetInt ("SURVIVAL_UNLOCKED", 1);
+		PowerScene scene = PowerScene.Load (Arena.Arena1, StylesUnlocks.Halloo, KeyCode.Alpha4, null, true);
+		Transform turntable = ((FirstTimeSurvivalModeScreen)Object.FindObjectOfType (typeof (FirstTimeSurvivalModeScreen))).rotationHandle.transform;
+		Messenger<OverlayMessage, OverlayName>.postMessage (OverlayMessage.RequestOpen, OverlayName.TitleMenu);
+		Frames (2);
+		MenuScene.Tap (scene.title.survivalButton);
+		Seconds (1f);
+		Assert.NotEqual (Quaternion.identity, turntable.rotation);
+		MenuScene.Tap (scene.firstTime.Back);
+		Seconds (2f);
+
+		Quaternion left = turntable.rotation;
+		Seconds (1f);
+		Assert.Equal (left, turntable.rotation);
+		Assert.Empty (Engine.Exceptions);
+	}
 }
