@@ -98,9 +98,11 @@ public class GamePlayUI : MonoBehaviour {
 		
 		if(move == null || move is AttackRecoveryTarget) {
 
-			iTween.Stop(timeFreezeBackDrop.gameObject);
+			if(timeFreezeBackDrop != null) {
+				iTween.Stop(timeFreezeBackDrop.gameObject);
 
-			StartCoroutine("FadeTimeFreezeOut");
+				StartCoroutine("FadeTimeFreezeOut");
+			}
 			
   			Messenger<CombatEvents, BaseMove>.removeListener(CombatEvents.OnVerbInterrupted, OnVerbInterrupted);
 			Messenger<CombatEvents, BaseMove>.removeListener(CombatEvents.OnVerbCompleted, OnVerbInterrupted);
@@ -208,9 +210,7 @@ public class GamePlayUI : MonoBehaviour {
 	
 	void OnBeginArenaOutro() {
 		
-		if(timeFreezeBackDrop != null) {
-			OnVerbInterrupted(null);
-		}
+		OnVerbInterrupted(null);
 		
 		Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnPauseGameplay, OnPauseGameplay);
 		Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnUnpauseGameplay, OnUnpauseGameplay);
