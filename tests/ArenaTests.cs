@@ -25,19 +25,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void J6_AShotAsLargeAsTheEnemyLimitSpawns ()
-	{
-		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
-		MobDirector.singleton.MaxEnemies = 2;
-		scene.AddShot (Arena.Arena1, Enemy.StrongHorn, 2, true);
-		scene.Play ();
-		Seconds (1f);
-		Assert.Equal (2, scene.Active (Enemy.StrongHorn).Count);
-		Assert.Empty (Engine.Exceptions);
-	}
-
-	[Fact]
-	public void J6_AShotThatDoesNotFitSpawnsBeforeTheShotsQueuedAfterIt ()
+	public void J6_AShotThatDoesNotFitSpawnsBeforeTheShotsQueuedAfterItOnceItFitsExactly ()
 	{
 		ArenaScene scene = ArenaScene.Load (Arena.Arena1);
 		MobDirector.singleton.MaxEnemies = 2;
