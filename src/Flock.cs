@@ -52,7 +52,7 @@ public class Flock : MonoBehaviour
 			bounds.Encapsulate(new Bounds(slot.transform.localPosition, Vector3.one));
 		}
 
-		bounds.Expand(Vector3Extensions.FlatY(Vector3.one)*2f);
+		bounds.Expand(Vector3.one.FlatY()*2f);
 		myCollider.size = bounds.size;
 		myCollider.center = bounds.center + Vector3.up * bounds.size.y;
 

@@ -135,8 +135,8 @@ public class FlockManager : MonoBehaviour
             {
                 var offsetAngleFromPlayer = 0f;
 
-                if(Vector3Extensions.FlatY(Player.MonkeyOrPlayer.position - allFlocks[0].transform.position).magnitude > .1f)
-                    offsetAngleFromPlayer = Quaternion.LookRotation(Vector3Extensions.FlatY(Player.MonkeyOrPlayer.position - allFlocks[0].transform.position), Vector3.up).eulerAngles.y;
+                if((Player.MonkeyOrPlayer.position - allFlocks[0].transform.position).FlatY().magnitude > .1f)
+                    offsetAngleFromPlayer = Quaternion.LookRotation((Player.MonkeyOrPlayer.position - allFlocks[0].transform.position).FlatY(), Vector3.up).eulerAngles.y;
 
                 for(int i=0; i<allFlocks.Count; i++)
                 {
