@@ -82,7 +82,7 @@ public class AIAttackManager : MonoBehaviour {
 
         if (Player.player.CanBeAttacked() && listOfActiveEnemies.Count > 0)
         {
-            var readyAttackers = new List<BaseUnit>(listOfActiveEnemies.Cast<BaseUnit>().Where(n => n != null && n.CanAttack() && !n.IgnorePeriodicAttacks()));
+            var readyAttackers = new List<BaseUnit>(listOfActiveEnemies.Where(n => n != null && n.CanAttack() && !n.IgnorePeriodicAttacks()));
             if (readyAttackers.Count > 0)
             {
                 int index = Random.Range(0, readyAttackers.Count);
@@ -98,7 +98,7 @@ public class AIAttackManager : MonoBehaviour {
         Debug.Log("Signalling any enemy to attack at" + Time.time);
         if (Player.player.CanBeAttacked() && listOfActiveEnemies.Count > 0)
         {
-            var readyAttackers = new List<BaseUnit>(listOfActiveEnemies.Cast<BaseUnit>().Where(n => n != null && n.CanAttack() && !n.IgnorePeriodicAttacks() && n.GetEnemyType() == enemyType));
+            var readyAttackers = new List<BaseUnit>(listOfActiveEnemies.Where(n => n != null && n.CanAttack() && !n.IgnorePeriodicAttacks() && n.GetEnemyType() == enemyType));
             if (readyAttackers.Count > 0)
             {
                 int index = Random.Range(0, readyAttackers.Count);
@@ -114,7 +114,7 @@ public class AIAttackManager : MonoBehaviour {
         if (Player.player.CanBeAttacked() && listOfNearbyEnemies.Count > 0)
         {
 
-            var readyAttackers = new List<BaseUnit>(listOfNearbyEnemies.Cast<BaseUnit>().Where(n => n.CanAttack() && !n.IgnorePeriodicAttacks() && !n.FlockUnit.DisallowProximityAttack()));
+            var readyAttackers = new List<BaseUnit>(listOfNearbyEnemies.Where(n => n.CanAttack() && !n.IgnorePeriodicAttacks() && !n.FlockUnit.DisallowProximityAttack()));
             if (readyAttackers.Count > 0)
             {
                 int index = Random.Range(0, readyAttackers.Count);

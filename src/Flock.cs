@@ -125,7 +125,7 @@ public class Flock : MonoBehaviour
 
 	internal FlockSlot[] FreeSlots()
 	{
-		return flockSlots.Cast<FlockSlot>().Where(n=>!this.flockSlotAssignment.ContainsValue(n)).ToArray();
+		return flockSlots.Where(n=>!this.flockSlotAssignment.ContainsValue(n)).ToArray();
 	}
 
 	internal virtual FlockSlot GetClosestFreeSlot(FlockUnit searchForUnit)
@@ -301,7 +301,7 @@ public class Flock : MonoBehaviour
     {
         if (this.SignalAttackWhenFlockMateAttacked)
         {
-            var units = new List<BaseUnit>(this.flockMemberUnits.Cast<BaseUnit>().Where(n => n.CanAttack() && n != par1).ToArray());
+            var units = new List<BaseUnit>(this.flockMemberUnits.Where(n => n.CanAttack() && n != par1).ToArray());
             for (int i = 0; i < units.Count; i++)
             {
                 var unit = units[i];

@@ -30,13 +30,13 @@ public class FlockManager : MonoBehaviour
 		_singleton = this;	
 		this.flockPrefabsByType = new Dictionary<MobDirector.EnemyType, Flock>();
 		this.flocks = new Dictionary<MobDirector.EnemyType, List<Flock>>();
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.StrongHorn, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(StrongHornFlock)).First());
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.FearLine, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(FearLineFlock)).First());
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.Vermin, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(VerminFlock)).First());
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.IceApe, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(IceApeFlock)).First());
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.Howler, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(HowlerFlock)).First());
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.Dummy, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(DummyFlock)).First());
-		this.flockPrefabsByType.Add(MobDirector.EnemyType.Tigger, this.flockPrefabs.Cast<Flock>().Where(n=>n.GetType() == typeof(TiggerFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.StrongHorn, this.flockPrefabs.Where(n=>n.GetType() == typeof(StrongHornFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.FearLine, this.flockPrefabs.Where(n=>n.GetType() == typeof(FearLineFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.Vermin, this.flockPrefabs.Where(n=>n.GetType() == typeof(VerminFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.IceApe, this.flockPrefabs.Where(n=>n.GetType() == typeof(IceApeFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.Howler, this.flockPrefabs.Where(n=>n.GetType() == typeof(HowlerFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.Dummy, this.flockPrefabs.Where(n=>n.GetType() == typeof(DummyFlock)).First());
+		this.flockPrefabsByType.Add(MobDirector.EnemyType.Tigger, this.flockPrefabs.Where(n=>n.GetType() == typeof(TiggerFlock)).First());
 
         Messenger<HighLevelEvents>.addListener(HighLevelEvents.OnClearGameplayElements, this.OnReset);
 		Messenger<CombatEvents,BaseMove>.addListener(CombatEvents.OnVerbStarted, this.OnVerbStarted);
@@ -235,6 +235,6 @@ public class FlockManager : MonoBehaviour
 
     private Flock[] FlocksWithSlots(MobDirector.EnemyType enemyType)
     {
-        return flocks[enemyType].Cast<Flock>().Where(n => n.FreeSlots().Length > 0).ToArray();
+        return flocks[enemyType].Where(n => n.FreeSlots().Length > 0).ToArray();
     }
 }

@@ -72,13 +72,13 @@ public class MobDirector : MonoBehaviour {
 		
 		var baseEnemyPrefabs = MainGameScene.instance.prefabEnemies;
 		
-		enemyTypes.Add(EnemyType.FearLine, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(FearLine)).First());
-		enemyTypes.Add(EnemyType.Howler, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(Howler)).First());
-		enemyTypes.Add(EnemyType.IceApe, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(IceApe)).First());
-		enemyTypes.Add(EnemyType.StrongHorn, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(StrongHorn)).First());
-		enemyTypes.Add(EnemyType.Vermin, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(Vermin)).First());
-		enemyTypes.Add(EnemyType.Dummy, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(Dummy)).First());
-		enemyTypes.Add(EnemyType.Tigger, baseEnemyPrefabs.Cast<BaseUnit>().Where(n => n.GetType() == typeof(Tigger)).First());
+		enemyTypes.Add(EnemyType.FearLine, baseEnemyPrefabs.Where(n => n.GetType() == typeof(FearLine)).First());
+		enemyTypes.Add(EnemyType.Howler, baseEnemyPrefabs.Where(n => n.GetType() == typeof(Howler)).First());
+		enemyTypes.Add(EnemyType.IceApe, baseEnemyPrefabs.Where(n => n.GetType() == typeof(IceApe)).First());
+		enemyTypes.Add(EnemyType.StrongHorn, baseEnemyPrefabs.Where(n => n.GetType() == typeof(StrongHorn)).First());
+		enemyTypes.Add(EnemyType.Vermin, baseEnemyPrefabs.Where(n => n.GetType() == typeof(Vermin)).First());
+		enemyTypes.Add(EnemyType.Dummy, baseEnemyPrefabs.Where(n => n.GetType() == typeof(Dummy)).First());
+		enemyTypes.Add(EnemyType.Tigger, baseEnemyPrefabs.Where(n => n.GetType() == typeof(Tigger)).First());
 	}
 	void OnReset()	{
 		bastardMode = true;

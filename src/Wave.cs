@@ -144,7 +144,7 @@ public class Wave : MonoBehaviour
 			{
 				if (Level != ArenaController.ArenaNumber.EndlessModeLevel)
 				{
-					_wavesLeft = orderedShots.Cast<EnemyShot>().Where(n => n.HoldUpNextWave == true).ToArray().Length;
+					_wavesLeft = orderedShots.Where(n => n.HoldUpNextWave == true).ToArray().Length;
 					InvokeManager.Add(PopupWavesLeft, 2f, true);
 				}
 				GamePlayUI.PopupText("Wave Clear!!!");
