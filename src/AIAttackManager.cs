@@ -150,7 +150,7 @@ public class AIAttackManager : MonoBehaviour {
         AttackTarget attackMove = movement as AttackTarget;
         if (attackMove != null && attackMove.target != null && attackMove.target.FlockUnit.MyFlock != null && attackMove.target.FlockUnit.MyFlock.SignalAttackWhenFlockMateAttacked) {
             float duration = attackMove.MoveDuration;
-            duration = duration * CounterAttackVsChain.Evaluate((float)Player.player.GetCurrentChain());
+            duration = duration * CounterAttackVsChain.Evaluate(Player.player.GetCurrentChain());
             StopCoroutine("PickNewAttacker");
             StartCoroutine("PickNewAttacker");
             InvokeManager.Remove(DoAttackSignalNearby);

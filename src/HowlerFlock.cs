@@ -19,7 +19,7 @@ public class HowlerFlock : Flock
             base.UpdateFlockPosition(masterAngle, siblingNumber, numSiblings);
         }
 
-        float offsetPercentage = (float)siblingNumber / (float)numSiblings;
+        float offsetPercentage = siblingNumber / (float)numSiblings;
         if (siblingNumber == numSiblings)
             Debug.Log("Nope");
         if (masterRotateFlockSpeed != 0)

@@ -30,7 +30,7 @@ public class IceApeFlock : Flock
     {
         if (Player.player.IsFrozen() == true)
         {
-            float offsetPercentage = (float)siblingNumber / (float)numSiblings;
+            float offsetPercentage = siblingNumber / (float)numSiblings;
             float sin = Mathf.Sin((Time.time * 2.5f) + (offsetPercentage * 2f * Mathf.PI));
             sin = (sin + 1f) / 2f;
             BaseDistanceFromPlayer = Mathf.Lerp(normalDistance * 0.5f, normalDistance, sin);
@@ -39,7 +39,7 @@ public class IceApeFlock : Flock
         }
         else
         {
-            float offsetPercentage = (float)siblingNumber / (float)numSiblings;
+            float offsetPercentage = siblingNumber / (float)numSiblings;
             float sin = Mathf.Sin((Time.time * 1.75f) + (offsetPercentage * 2f * Mathf.PI));
             sin = (sin + 1f) / 2f;
             BaseDistanceFromPlayer = Mathf.Lerp(normalDistance * 0.45f, normalDistance * 4f, sin);
