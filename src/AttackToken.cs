@@ -178,10 +178,9 @@ public class AttackToken : BaseMove {
 		MoveDuration = ( (finalAttackStandPos - player.transform.position).FlatY().magnitude / ClosingSpeed )*player.rigidbody.mass;
 		
 		
-		Vector3 lerpResult = Vector3.Lerp( player.transform.position, finalAttackStandPos, .50f ) + Vector3.up*3f; 
 		Vector3[] nodes =  new Vector3[]{
 			player.transform.position,
-			lerpResult,
+			Vector3.Lerp( player.transform.position, finalAttackStandPos, .50f ) + Vector3.up*3f,
 			finalAttackStandPos,
 		};
 		

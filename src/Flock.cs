@@ -301,7 +301,7 @@ public class Flock : MonoBehaviour
     {
         if (this.SignalAttackWhenFlockMateAttacked)
         {
-            var units = new List<BaseUnit>(this.flockMemberUnits.Where(n => n.CanAttack() && n != par1).ToArray());
+            var units = new List<BaseUnit>(this.flockMemberUnits.Where(n => n.CanAttack() && n != par1));
             for (int i = 0; i < units.Count; i++)
             {
                 var unit = units[i];

@@ -137,12 +137,10 @@ public class ProximityDetector : MonoBehaviour {
 	}
 
 	void OnCollisionEnter( Collision collision ) {
-		GameObject go = collision.gameObject;
-		ObjectEntered( go );
+		ObjectEntered( collision.gameObject );
 	}
 	void OnCollisionExit( Collision collision ) {
-		GameObject go = collision.gameObject;
-		ObjectExited( go );
+		ObjectExited( collision.gameObject );
 	}
 	void OnTriggerEnter( Collider other ) {
 		ObjectEntered( other.gameObject );

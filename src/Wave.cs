@@ -96,7 +96,7 @@ public class Wave : MonoBehaviour
 		}
 
 		if (_arsenal.Count > 0)
-			_arsenal = _arsenal.OrderBy(n => n.GetTotalBaseWaveScore()).ToArray().ToList();
+			_arsenal = _arsenal.OrderBy(n => n.GetTotalBaseWaveScore()).ToList();
 
 	}
 
@@ -104,7 +104,6 @@ public class Wave : MonoBehaviour
 	{
 		List<Wave> availableWaves = _arsenal.Where(n=>n.shotStack.Count > 0)
 			.OrderBy(n => _numberOfShotUses[n]*n.GetTotalBaseWaveScore())
-			.ToArray()
 			.ToList();
 		if (availableWaves != null && availableWaves.Count > 0)
 		{
@@ -144,7 +143,7 @@ public class Wave : MonoBehaviour
 			{
 				if (Level != ArenaController.ArenaNumber.EndlessModeLevel)
 				{
-					_wavesLeft = orderedShots.Where(n => n.HoldUpNextWave == true).ToArray().Length;
+					_wavesLeft = orderedShots.Where(n => n.HoldUpNextWave == true).Count();
 					InvokeManager.Add(PopupWavesLeft, 2f, true);
 				}
 				GamePlayUI.PopupText("Wave Clear!!!");
