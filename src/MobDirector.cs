@@ -187,7 +187,7 @@ public class MobDirector : MonoBehaviour {
 	}
 	
 	void StartWave() {
-			if (ArenaController.Instance.CurrentLevel != 0)
+			if (ArenaController.Instance.CurrentLevel != ArenaController.ArenaNumber.TutorialLevel)
 				Messenger<EnemyEvents,int>.postMessage(EnemyEvents.SignalStartWave, (int)ArenaController.Instance.CurrentLevel);
 	}
 	
