@@ -47,8 +47,8 @@ public class AIAttackManager : MonoBehaviour {
         }
     }
 
-    private void OnEnemySpawned(BaseUnit deadFred){
-        listOfActiveEnemies.AddUnique(deadFred);
+    private void OnEnemySpawned(BaseUnit spawnedEnemy){
+        listOfActiveEnemies.AddUnique(spawnedEnemy);
     }
 
     private void OnEnemyDied(BaseUnit deadFred){

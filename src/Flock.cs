@@ -214,18 +214,18 @@ public class Flock : MonoBehaviour
 
     internal bool AllMembersInFlockAreInRange()
     {
-        bool val = true;
+        bool allInRange = true;
         
         for(int i=0; i<this.flockSlotAssignment.Count;i++)
         {
             var flocker = this.flockMemberUnits[i].FlockUnit;
             if(!this.IsInRangeOfFlockSlot(flocker))
             {
-                val = false;
+                allInRange = false;
             }
         }
 
-        return val;
+        return allInRange;
     }
 
     public virtual bool IgnorePeriodicAttacks()
@@ -297,11 +297,11 @@ public class Flock : MonoBehaviour
         return this.attackInDirectionOfFlock;
     }
 
-    public void SignalAllFlockMembersToAttackExcept(BaseUnit par1)
+    public void SignalAllFlockMembersToAttackExcept(BaseUnit attackedUnit)
     {
         if (this.SignalAttackWhenFlockMateAttacked)
         {
-            var units = new List<BaseUnit>(this.flockMemberUnits.Where(n => n.CanAttack() && n != par1));
+            var units = new List<BaseUnit>(this.flockMemberUnits.Where(n => n.CanAttack() && n != attackedUnit));
             for (int i = 0; i < units.Count; i++)
             {
                 var unit = units[i];

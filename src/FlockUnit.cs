@@ -187,11 +187,11 @@ public class FlockUnit : MonoBehaviour
         distFrac = toSlot.magnitude / myFlock.DistanceToBeConsideredInFlock;
 
         float move = Time.deltaTime * (MainGameScene.paused ? 0f : speed);
-        float ergMove = Mathf.Min(move, toSlot.magnitude);
+        float stepDistance = Mathf.Min(move, toSlot.magnitude);
 
         Debug.DrawLine(transform.position, transform.position + toSlot, Color.red);
 
-        distanceCovered += ergMove;
+        distanceCovered += stepDistance;
         if (unit.Model.renderer.isVisible && !unit.IsDead() && !unit.IsAttacking() && !unit.IsInKnockBack())
         {
             float dT = distanceCovered / Mathf.Pow(2, (unit.health.GetHealth() - 1));
@@ -207,7 +207,7 @@ public class FlockUnit : MonoBehaviour
         }
 
 
-        Vector3 dest = (transform.position + (toSlot.normalized * ergMove)).FlatY();
+        Vector3 dest = (transform.position + (toSlot.normalized * stepDistance)).FlatY();
         rigidbody.MovePosition(dest);
 
         Quaternion rotationTo = toSlot.magnitude > 0.1f ? Quaternion.Slerp(flockSlotTarget.transform.rotation, Quaternion.LookRotation(toSlot.FlatY(), Vector3.up), Mathf.Clamp01(distFrac - 1f))

@@ -182,8 +182,8 @@ public class MobDirector : MonoBehaviour {
 	public static void ReserveSlotsForWave(Wave.EnemyShot shot) {
 		ReservedSlots += shot.numberToSpawn;
 	}
-	public static GameObject GetSpawnPrefabForEnemyType(EnemyType ene) {
-		return singleton.enemyTypes[ene].gameObject;
+	public static GameObject GetSpawnPrefabForEnemyType(EnemyType enemyType) {
+		return singleton.enemyTypes[enemyType].gameObject;
 	}
 	
 	void StartWave() {
