@@ -20,13 +20,11 @@ public class AbstractMenuOverlay : AbstractOverlay {
 	protected override void OnShowStart(bool animate){
 		float animateTime = showAnimationLength;
 		float delay = showAnimationDelay;
-		Transform currentGo = null;
 		foreach(Transform go in showPositions.Keys){
-			currentGo = go;
 			if (animate && staggerShowAnimation){
 				delay += 0.1f;
 			}
-			ChangePosition(go.gameObject, animate, animateTime, delay, showPositions[currentGo], showEaseType);
+			ChangePosition(go.gameObject, animate, animateTime, delay, showPositions[go], showEaseType);
 			
 		}
 		if (animate){
@@ -40,13 +38,11 @@ public class AbstractMenuOverlay : AbstractOverlay {
 	protected override void OnHideStart(bool animate){
 		float animateTime = hideAnimationLength;
 		float delay = hideAnimationDelay;
-		Transform currentGo = null;
 		foreach(Transform go in hidePositions.Keys){
-			currentGo = go;
 			if (animate && staggerHideAnimation){
 				delay += 0.1f;
 			}
-			ChangePosition(go.gameObject, animate, animateTime, delay, hidePositions[currentGo], hideEaseType);
+			ChangePosition(go.gameObject, animate, animateTime, delay, hidePositions[go], hideEaseType);
 		}
 		
 		if (animate){
