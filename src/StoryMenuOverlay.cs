@@ -102,7 +102,7 @@ public class StoryMenuOverlay : AbstractMenuOverlay
 	
 	protected override void OnShowStart (bool animate)
 	{
-		Messenger<InputMessage, Button>.addListener(InputMessage.ButtonReleasedInsideClickedButton, new OnMessageDelegate<InputMessage, Button>(OnButtonClicked));
+		Messenger<InputMessage, Button>.addListener(InputMessage.ButtonReleasedInsideClickedButton, OnButtonClicked);
 		
 		levelText.text = TextModel.Instance.GetLevelTitle(ProgressModel.Instance.GetStoryLevel()).LineBreaks(15);
 		levelText.Commit();
@@ -113,7 +113,7 @@ public class StoryMenuOverlay : AbstractMenuOverlay
 	
 	protected override void OnHideStart (bool animate)
 	{
-		Messenger<InputMessage, Button>.removeListener(InputMessage.ButtonReleasedInsideClickedButton, new OnMessageDelegate<InputMessage, Button>(OnButtonClicked));
+		Messenger<InputMessage, Button>.removeListener(InputMessage.ButtonReleasedInsideClickedButton, OnButtonClicked);
 		
 		base.OnHideStart (animate);
 	}

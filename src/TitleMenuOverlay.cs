@@ -32,7 +32,7 @@ public class TitleMenuOverlay : AbstractMenuOverlay
 			appleButton.collider.enabled = appleButton.renderer.enabled = false;
 		}
 		
-		Messenger<HighLevelEvents>.addListener(HighLevelEvents.OnCompletedSinglePlayer, new OnMessageDelegate<HighLevelEvents>(OnCompletedSinglePlayer));
+		Messenger<HighLevelEvents>.addListener(HighLevelEvents.OnCompletedSinglePlayer, OnCompletedSinglePlayer);
 		survivalUnlockThroughPersistance = 0;
 		
 		base.Awake ();
@@ -89,7 +89,7 @@ public class TitleMenuOverlay : AbstractMenuOverlay
 	
 	protected override void OnShowStart (bool animate)
 	{
-		Messenger<InputMessage, Button>.addListener(InputMessage.ButtonReleasedInsideClickedButton, new OnMessageDelegate<InputMessage, Button>(OnButtonClicked));
+		Messenger<InputMessage, Button>.addListener(InputMessage.ButtonReleasedInsideClickedButton, OnButtonClicked);
 		
 		if(ProgressModel.Instance.GetSurvivalUnlocked()) {
 			survivalButton.collider.enabled = true;
@@ -112,7 +112,7 @@ public class TitleMenuOverlay : AbstractMenuOverlay
 	
 	protected override void OnHideStart (bool animate)
 	{
-		Messenger<InputMessage, Button>.removeListener(InputMessage.ButtonReleasedInsideClickedButton, new OnMessageDelegate<InputMessage, Button>(OnButtonClicked));
+		Messenger<InputMessage, Button>.removeListener(InputMessage.ButtonReleasedInsideClickedButton, OnButtonClicked);
 		
 		base.OnHideStart (animate);
 	}
