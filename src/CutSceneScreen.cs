@@ -35,7 +35,7 @@ public class CutSceneScreen : AbstractScreen
 	GameObject WiseGuyShadow;
 	
 	int retryCount;
-	public CutSceneScreen.State state { get; private set; }
+	public State state { get; private set; }
 	private bool showAwards = false;
 
 	private string cameraAnimToUse;
@@ -72,7 +72,7 @@ public class CutSceneScreen : AbstractScreen
 		{
 		case CutSceneStyles.IntroFromMenu:
 			showAwards = false;
-			state = CutSceneScreen.State.LightWorldIntro;
+			state = State.LightWorldIntro;
 			cameraAnimToUse = "CutSceneCameraTutorialIntro";
 			characterAnimToUse = "CutSceneCharactersLoop";
 			
@@ -90,7 +90,7 @@ public class CutSceneScreen : AbstractScreen
 			
 		case CutSceneStyles.CompletedStory:
 			showAwards = true;
-			state = CutSceneScreen.State.LightWorld;
+			state = State.LightWorld;
 			
 			currLevelTextPages = TextModel.Instance.GetLevelCompleteCopy(retryCount == 0, (int)ArenaController.Instance.CurrentLevel);
 			cameraAnimToUse = GetCutSceneCameraAnimationName();
@@ -101,7 +101,7 @@ public class CutSceneScreen : AbstractScreen
 			
 		case CutSceneStyles.LostLevel:
 			showAwards = false;
-			state = CutSceneScreen.State.DarkWorld;
+			state = State.DarkWorld;
 			
 			currLevelTextPages = TextModel.Instance.GetOverwhelmedCopyForCurrentLevel(ref retryCount);
 			retryCount++;
@@ -113,7 +113,7 @@ public class CutSceneScreen : AbstractScreen
 			
 		case CutSceneStyles.WonLastLevel:
 			showAwards = true;
-			state = CutSceneScreen.State.LightWorld;
+			state = State.LightWorld;
 			
 			cameraAnimToUse = "CutSceneCameraLight";
 			characterAnimToUse = "CutSceneCharactersLight";
@@ -219,13 +219,13 @@ public class CutSceneScreen : AbstractScreen
 		{
 		case State.LightWorldIntro:
 		case State.LightWorld:
-			ToggleCharacter(this.PlayerCutSceneModel, PlayerShadow, true, true);
-			ToggleCharacter(this.WiseGuyCutSceneModel, WiseGuyShadow, true, true);
+			ToggleCharacter(PlayerCutSceneModel, PlayerShadow, true, true);
+			ToggleCharacter(WiseGuyCutSceneModel, WiseGuyShadow, true, true);
 			break;
 			
 		case State.DarkWorld:
-			ToggleCharacter(this.PlayerCutSceneModel, PlayerShadow, true, true);
-			ToggleCharacter(this.WiseGuyCutSceneModel, WiseGuyShadow, true, true);
+			ToggleCharacter(PlayerCutSceneModel, PlayerShadow, true, true);
+			ToggleCharacter(WiseGuyCutSceneModel, WiseGuyShadow, true, true);
 			break;
 		}
 	}
@@ -243,7 +243,7 @@ public class CutSceneScreen : AbstractScreen
 		if(usePuff)
 		{
 			GameObject pooled = ObjectPoolManager.createPooled(SmokePuff.gameObject, character.transform.position, SmokePuff.transform.rotation);
-			pooled.layer = base.gameObject.layer;
+			pooled.layer = gameObject.layer;
 			pooled.GetComponent<ParticleSystem>().PlayAndRemovePooledEffect(true);
 		}
 	}
@@ -295,14 +295,12 @@ public class CutSceneScreen : AbstractScreen
 				return;
 			}
 			
-			{
-				currTextPage--;
-				ClearText();
-				TypeInTextForCurrPageAndLevel();
-				UnPauseAnimation();
-				BackOneAnimation();
-				UnPauseAnimation();
-			}
+			currTextPage--;
+			ClearText();
+			TypeInTextForCurrPageAndLevel();
+			UnPauseAnimation();
+			BackOneAnimation();
+			UnPauseAnimation();
 		}
 	}
 	
@@ -413,10 +411,10 @@ public class CutSceneScreen : AbstractScreen
 		Messenger<InputMessage, Button>.removeListener( InputMessage.ButtonReleasedInsideClickedButton, OnButtonClicked);
 
 		DisableNextAndSkipButtons();
-		InvokeManager.Remove(this.PlayTypeWriterSound);
+		InvokeManager.Remove(PlayTypeWriterSound);
 		
-		ToggleCharacter(this.PlayerCutSceneModel, PlayerShadow, false, animate);
-		ToggleCharacter(this.WiseGuyCutSceneModel, WiseGuyShadow, false, animate);
+		ToggleCharacter(PlayerCutSceneModel, PlayerShadow, false, animate);
+		ToggleCharacter(WiseGuyCutSceneModel, WiseGuyShadow, false, animate);
 		
 		if(animate)
 		{
