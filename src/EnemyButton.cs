@@ -15,9 +15,9 @@ public class EnemyButton : Button
         startRadius = sphereCol.radius;
     }
 
-    public void OnBaseUnitCreated(BaseUnit par1)
+    public void OnBaseUnitCreated(BaseUnit unit)
     {
-        owner = par1;
+        owner = unit;
         followParent = transform.parent;
         transform.parent = null;
         gameObject.active = true;
@@ -30,7 +30,7 @@ public class EnemyButton : Button
         modelOverlay.renderer.enabled = false;
     }
 
-    public void OnOwnerDied(BaseUnit par1)
+    public void OnOwnerDied(BaseUnit unit)
     {
         if (modelOverlay == null)
         {
@@ -43,7 +43,7 @@ public class EnemyButton : Button
         sphereCol.radius = startRadius;
     }
 
-    public void OnRemoveTarget(BaseUnit mans)
+    public void OnRemoveTarget(BaseUnit unit)
     {
         if (modelOverlay == null)
         {
@@ -53,7 +53,7 @@ public class EnemyButton : Button
         modelOverlay.renderer.enabled = false;
     }
 
-    public void OnBaseUnitDestroyed(BaseUnit par1)
+    public void OnBaseUnitDestroyed(BaseUnit unit)
     {
         if (followParent != null)
         {
