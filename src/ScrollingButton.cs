@@ -194,14 +194,14 @@ public class ScrollingButton : Button
 	
 	//we have to wait for a frame, because active collider state is not yet set
 	//(coll.enabled = false; Move etc)
-	IEnumerator MoveAfterFrame(Vector3 par1, float duration, float delay, EaseType easeType) {
+	IEnumerator MoveAfterFrame(Vector3 delta, float duration, float delay, EaseType easeType) {
 		yield return new WaitForEndOfFrame();
-		gameObject.MoveByIgnoreTimeScale(par1, duration, delay, easeType, true);
+		gameObject.MoveByIgnoreTimeScale(delta, duration, delay, easeType, true);
 	}
 	
 	public void JumpTo(HelpPageType hyperScrollLink) {
 		
-		HelpSubPage firstHyperScrollLink = (from n in subPages.Cast<HelpSubPage>()
+		HelpSubPage firstHyperScrollLink = (from n in subPages
 										where n.helpPageType == hyperScrollLink
 										orderby n.transform.position.y descending
 										select n).FirstOrDefault();
