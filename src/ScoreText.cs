@@ -64,7 +64,7 @@ public class ScoreText : MonoBehaviour {
 
 			text.color = Color.Lerp(startColor, Color.white, toLerpBy);
 			
-			string numericString = string.Format("{0,11:N0}",(int)scoreNow);
+			string numericString = string.Format("{0,11:N0}",scoreNow);
 			numericString = numericString.Trim();
 				
 			text.text = numericString;			

@@ -90,9 +90,9 @@ public class ScrollArea : AbstractInput {
 		if ( dragID == InputVO.InputID.None ) {
 			velocity = Vector3.zero;
 			dragID = e.inputID;
-			targetPos = (Vector3)e.position;
+			targetPos = e.position;
 			isScrollingAllowed = true;
-			targetDeltaPos = (Vector3)e.deltaPosition;
+			targetDeltaPos = e.deltaPosition;
 			conversionCamera = e.camera;
 		}
 		base.OnInputDown( e );
@@ -109,8 +109,8 @@ public class ScrollArea : AbstractInput {
     protected override void OnInputDrag(InputVO e)
     {
         dragPositionChanged = true;
-        targetPos = (Vector3)e.position;
-        targetDeltaPos = (Vector3)e.deltaPosition;
+        targetPos = e.position;
+        targetDeltaPos = e.deltaPosition;
         base.OnInputDrag(e);
     }
 }
