@@ -36,26 +36,26 @@ public class AwardOverlay : AbstractOverlay
 			
 	        foreach (XmlNode level in parent)
 	        {
-	            string[] awards = level.Attributes["award"].InnerText.Split(','); // get the values of each level.
+	            string[] values = level.Attributes["award"].InnerText.Split(','); // get the values of each level.
 				
-				int[] temp = new int[awards.Length];
+				int[] levelAwards = new int[values.Length];
 				
-			    for (int i = 0, l = temp.Length; i < l; ++i)
+			    for (int i = 0, l = levelAwards.Length; i < l; ++i)
 				{
-			    	temp[i] = Convert.ToInt32(awards[i]);
+			    	levelAwards[i] = Convert.ToInt32(values[i]);
 				}
 				
-				_awardData.Add(level.Attributes["id"].InnerText, temp);
+				_awardData.Add(level.Attributes["id"].InnerText, levelAwards);
 			}
 			
 		}
 		
-		int i2 = 0, l2 = awards.Length;
-		_startingAwardIDs = new int[l2];
+		int index = 0, count = awards.Length;
+		_startingAwardIDs = new int[count];
 		
-	    for (; i2 < l2; ++i2)
+	    for (; index < count; ++index)
 		{
-	    	_startingAwardIDs[i2] = awards[i2].spriteId;
+	    	_startingAwardIDs[index] = awards[index].spriteId;
 		}
 
 		
