@@ -67,7 +67,7 @@ public class TitleMenuOverlay : AbstractMenuOverlay
 		}
 		if(b == survivalModeLocked) {
 			
-			SoundEffects.Instance.PlayFX(SoundEffects.Instance.buttonFail, 1, Mathf.Lerp(1,2,Mathf.Clamp01((float)survivalUnlockThroughPersistance/50f)));
+			SoundEffects.Instance.PlayFX(SoundEffects.Instance.buttonFail, 1, Mathf.Lerp(1,2,Mathf.Clamp01(survivalUnlockThroughPersistance/50f)));
 			if(ProgressModel.Instance.GetSurvivalUnlocked() == false) {
 				survivalUnlockThroughPersistance++;
 				
@@ -120,13 +120,13 @@ public class TitleMenuOverlay : AbstractMenuOverlay
 	
 	void SurvivalUnlockAnim() {
 		
-		survivalModeLocked.transform.gameObject.ShakePosition(Vector3.one.FlatZ() * 0.05f, 1.5f, 1.5f);
-		survivalModeLocked.transform.gameObject.ShakeRotation(Vector3.one.FlatZ() * 0.05f, 1.5f, 1.5f);
+		survivalModeLocked.gameObject.ShakePosition(Vector3.one.FlatZ() * 0.05f, 1.5f, 1.5f);
+		survivalModeLocked.gameObject.ShakeRotation(Vector3.one.FlatZ() * 0.05f, 1.5f, 1.5f);
 		
-		survivalButton.transform.gameObject.PunchScale(Vector3.one, 0.75f, 2.65f);
+		survivalButton.gameObject.PunchScale(Vector3.one, 0.75f, 2.65f);
 		
-		survivalModeLocked.transform.gameObject.PunchScale(Vector3.one, 0.75f, 2.75f);
-		survivalModeLocked.transform.gameObject.MoveBy(Vector3.down, 0.75f, 3f, EaseType.easeInCubic);
+		survivalModeLocked.gameObject.PunchScale(Vector3.one, 0.75f, 2.75f);
+		survivalModeLocked.gameObject.MoveBy(Vector3.down, 0.75f, 3f, EaseType.easeInCubic);
 		
 		survivalButton.collider.enabled = true;
 		
