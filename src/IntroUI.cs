@@ -200,7 +200,7 @@ public class IntroUI : MonoBehaviour {
 
     private void DoAnimation()
     {
-        foreach (var childRenderer in this._childRenderers)
+        foreach (var childRenderer in _childRenderers)
 	    {
             childRenderer.enabled = true;
 	    }
@@ -229,7 +229,7 @@ public class IntroUI : MonoBehaviour {
 
     private void FinishAnim()
     {
-        foreach (var childRenderer in this._childRenderers)
+        foreach (var childRenderer in _childRenderers)
         {
             childRenderer.enabled = false;
         }

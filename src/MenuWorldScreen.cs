@@ -29,11 +29,11 @@ public class MenuWorldScreen : AbstractScreen
     {
         instance = this;
 
-        this.defaultCamPos = this.screenCamera.position;
-        this.defaultCamRot = this.screenCamera.rotation;
+        defaultCamPos = screenCamera.position;
+        defaultCamRot = screenCamera.rotation;
 
-        this.screenCamera.transform.position = this.defaultCamPos;
-        this.screenCamera.transform.rotation = this.defaultCamRot;
+        screenCamera.transform.position = defaultCamPos;
+        screenCamera.transform.rotation = defaultCamRot;
 
         base.Awake();
     }
@@ -57,7 +57,7 @@ public class MenuWorldScreen : AbstractScreen
                 rotationSpeed = -1 * rotationSpeed;
         }
 
-        this.screenCamera.transform.RotateAround(camTarget.position, Vector3.down, rotationSpeed * Time.deltaTime);
+        screenCamera.transform.RotateAround(camTarget.position, Vector3.down, rotationSpeed * Time.deltaTime);
     }
 	
 	void OnOverlayOpen(OverlayName overlay)
@@ -87,22 +87,22 @@ public class MenuWorldScreen : AbstractScreen
         }
 
         animating = true;
-        this.startRotation = camPosition.rotation.eulerAngles.y;
+        startRotation = camPosition.rotation.eulerAngles.y;
 
-        this.screenCamera.gameObject.MoveTo(camPosition.position, transitionTime, 0f, this.easeType);
-        this.screenCamera.gameObject.RotateTo(camPosition.rotation.eulerAngles, transitionTime, 0f, this.easeType);
+        screenCamera.gameObject.MoveTo(camPosition.position, transitionTime, 0f, easeType);
+        screenCamera.gameObject.RotateTo(camPosition.rotation.eulerAngles, transitionTime, 0f, easeType);
 
         Invoke("AnimationComplete", transitionTime);
     }
     
     void AnimationComplete()
     {
-        this.animating = false;
+        animating = false;
     }
 	
     protected override void OnShowStart(bool animate)
     {
-        this.animating = true;
+        animating = true;
 
         Messenger<OverlayMessage, OverlayName>.addListener(OverlayMessage.Open, OnOverlayOpen);
         Messenger<OverlayMessage, OverlayName>.postMessage(OverlayMessage.RequestOpen, OverlayName.TitleMenu);
@@ -127,11 +127,11 @@ public class MenuWorldScreen : AbstractScreen
 
     protected override void OnHideComplete()
     {
-        this.camPosition = null;
-        this.camTarget = null;
+        camPosition = null;
+        camTarget = null;
 
-        this.screenCamera.position = this.defaultCamPos;
-        this.screenCamera.rotation = this.defaultCamRot;
+        screenCamera.position = defaultCamPos;
+        screenCamera.rotation = defaultCamRot;
 
         base.OnHideComplete();
     }

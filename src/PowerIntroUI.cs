@@ -56,7 +56,7 @@ public class PowerIntroUI : MonoBehaviour {
         Messenger<CombatEvents, StylesUnlocks>.removeListener(CombatEvents.OnSpecialStarted, OnSpecialStarted);
         Messenger<HighLevelEvents>.removeListener(HighLevelEvents.OnClearGameplayElements, OnReset);
         
-        this._anim.Stop();
+        _anim.Stop();
     }
 
 	private void OnUnlockAbility(StylesUnlocks unlock) {
@@ -94,7 +94,7 @@ public class PowerIntroUI : MonoBehaviour {
         Debug.Log("Playing Power Unlock Sound Sting at Time: " + Time.timeSinceLevelLoad);
         SoundEffects.Instance.PlayFX(SoundEffects.Instance.clearsightReveal);
         var clipName = "UnlockPowerFirstUse";
-        foreach (var childRenderer in this._childRenderers)
+        foreach (var childRenderer in _childRenderers)
         {
             childRenderer.enabled = true;
         }
@@ -134,7 +134,7 @@ public class PowerIntroUI : MonoBehaviour {
     private void DoDescriptionAnim()
     {
         var clipName = "UnlockPowerFirstUse";
-        foreach (var childRenderer in this._childRenderers)
+        foreach (var childRenderer in _childRenderers)
         {
             childRenderer.enabled = true;
         }
@@ -164,12 +164,12 @@ public class PowerIntroUI : MonoBehaviour {
         Messenger<HighLevelEvents, StylesUnlocks>.postMessage(HighLevelEvents.OnAbilityIntroComplete, lastUnlockedStyle);
         SlowMo.StopSlow();
 
-        foreach (var childRenderer in this._childRenderers)
+        foreach (var childRenderer in _childRenderers)
         {
             childRenderer.enabled = false;
         }
 
-        this.StopAllCoroutines();
+        StopAllCoroutines();
         _anim.Rewind();
 
     }
