@@ -44,8 +44,8 @@ public class MainGameScene : AbstractScene
 				// Instantiate the object and then destroy it
 				for(int j = 0; j < 3; j++)
 				{
-					GameObject obj = ObjectPoolManager.createPooled(unit.gameObject);
-					ObjectPoolManager.destroyPooled(obj, 0.01f);
+					GameObject pooled = ObjectPoolManager.createPooled(unit.gameObject);
+					ObjectPoolManager.destroyPooled(pooled, 0.01f);
 				}
 			}
 		}
