@@ -204,7 +204,7 @@ public class iTween : MonoBehaviour
 
 	static float UpdateFraction(Hashtable a)
 	{
-		float t = a.Contains("time") ? F(a["time"]) : 1f;
+		float t = a.Contains("time") ? Float(a["time"]) : 1f;
 		return t > 0f ? Mathf.Clamp01(Time.deltaTime / t) : 1f;
 	}
 
@@ -218,7 +218,7 @@ public class iTween : MonoBehaviour
 		return a;
 	}
 
-	static float F(object o)
+	static float Float(object o)
 	{
 		return System.Convert.ToSingle(o);
 	}
@@ -239,15 +239,15 @@ public class iTween : MonoBehaviour
 		Vector3 v = a[key] is Vector3 ? (Vector3)a[key] : current;
 		if (a.Contains("x"))
 		{
-			v.x = F(a["x"]);
+			v.x = Float(a["x"]);
 		}
 		if (a.Contains("y"))
 		{
-			v.y = F(a["y"]);
+			v.y = Float(a["y"]);
 		}
 		if (a.Contains("z"))
 		{
-			v.z = F(a["z"]);
+			v.z = Float(a["z"]);
 		}
 		return v;
 	}
@@ -279,11 +279,11 @@ public class iTween : MonoBehaviour
 		t.args = a;
 		if (a.Contains("time"))
 		{
-			t.time = F(a["time"]);
+			t.time = Float(a["time"]);
 		}
 		if (a.Contains("delay"))
 		{
-			t.delayLeft = F(a["delay"]);
+			t.delayLeft = Float(a["delay"]);
 		}
 		if (a.Contains("easetype"))
 		{
@@ -352,7 +352,7 @@ public class iTween : MonoBehaviour
 		{
 			return;
 		}
-		float dt = ignoreTimeScale ? (float)Engine.FrameTime : Time.deltaTime;
+		float dt = ignoreTimeScale ? Engine.FrameTime : Time.deltaTime;
 		if (!running)
 		{
 			delayLeft -= dt;
@@ -445,7 +445,7 @@ public class iTween : MonoBehaviour
 				to = Target(args, Vector3.zero, "amount") * 360f;
 				break;
 			case Kind.Fade:
-				alpha = F(args.Contains("alpha") ? args["alpha"] : args["amount"]);
+				alpha = Float(args.Contains("alpha") ? args["alpha"] : args["amount"]);
 				renderers = !args.Contains("includechildren") || Bool(args, "includechildren") ? GetComponentsInChildren<Renderer>() : GetComponents<Renderer>();
 				startAlphas = new float[renderers.Length];
 				for (int i = 0; i < renderers.Length; i++)
@@ -566,8 +566,8 @@ public class iTween : MonoBehaviour
 			Color y = (Color)b;
 			return new Color(x.r + (y.r - x.r) * e, x.g + (y.g - x.g) * e, x.b + (y.b - x.b) * e, x.a + (y.a - x.a) * e);
 		}
-		float f = F(a);
-		return f + (F(b) - f) * e;
+		float f = Float(a);
+		return f + (Float(b) - f) * e;
 	}
 
 	// Catmull-Rom curve through all points, the parameter spread evenly over the segments.
