@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 #pragma warning disable CA2255
 		[ModuleInitializer]
-		internal static void HookInputReset()
+		internal static void HookResets()
 		{
 			OnReset += Input.Reset;
 			OnReset += Screen.Reset;
