@@ -1,4 +1,4 @@
-// The arena jobs (J6-J12, J17): the GamePlay screen's intro and waves, moving, attacking and chaining, dashing, the
+// The arena jobs: the GamePlay screen's intro and waves, moving, attacking and chaining, dashing, the
 // combo, being hurt and dying, winning an arena and the best scores, driven through the frame loop and input.
 using System.Collections.Generic;
 using UnityEngine;

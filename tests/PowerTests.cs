@@ -1,4 +1,4 @@
-// The tutorial, clear-sight and power jobs (J13-J16): the tutorial's stages, pickups that unlock a power, using a
+// The tutorial, clear-sight and power jobs: the tutorial's stages, pickups that unlock a power, using a
 // power and its recharge, and the endless mode with its score screen, driven through the frame loop and input.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J5 (cut scenes), the text data TextModel loads, J19 (mute), J28 (music and sound) and J29 (HUD layout).
+// Cut scenes, the text data TextModel loads, mute, music and sound, and the HUD layout.
 using System;
 using System.Collections.Generic;
 using System.IO;

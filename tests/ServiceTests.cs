@@ -1,4 +1,4 @@
-// The service jobs (J23-J27): awards and score submission to the page, analytics, saving player data to the backend,
+// The service jobs: awards and score submission to the page, analytics, saving player data to the backend,
 // the debug keys and the typed cheats, driven through the frame loop and input.
 using System;
 using System.IO;
