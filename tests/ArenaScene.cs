@@ -180,8 +180,7 @@ class ArenaScene
 		ui.heart = h.transform;
 
 		GameObject sc = Part (u, "Score");
-		sc.AddComponent<tk2dTextMesh> ();
-		scoreText = sc.GetComponent<tk2dTextMesh> ();
+		scoreText = sc.AddComponent<tk2dTextMesh> ();
 		sc.AddComponent<ScoreText> ().childText = Part (sc, "Digits").AddComponent<tk2dTextMesh> ();
 		ui.score = sc.transform;
 
