@@ -88,13 +88,13 @@ public class AnimTriggerEffectUtils : MonoBehaviour {
 			// Otherwise it takes the position's rotation and stays where it spawned.
 			if(usePrefabsRotation)
 			{
-				ParticleSystem particle = ((GameObject)ObjectPoolManager.createPooled(particlePrefab.gameObject, targetOrientation.position, particlePrefab.transform.rotation)).GetComponent<ParticleSystem>();
+				ParticleSystem particle = ObjectPoolManager.createPooled(particlePrefab.gameObject, targetOrientation.position, particlePrefab.transform.rotation).GetComponent<ParticleSystem>();
 				particle.PlayAndRemovePooledEffect();
 				particle.transform.parent = targetOrientation;
 			}
 			else
 			{
-				ParticleSystem particle = ((GameObject)ObjectPoolManager.createPooled(particlePrefab.gameObject, targetOrientation.position, targetOrientation.rotation)).GetComponent<ParticleSystem>();
+				ParticleSystem particle = ObjectPoolManager.createPooled(particlePrefab.gameObject, targetOrientation.position, targetOrientation.rotation).GetComponent<ParticleSystem>();
 				particle.PlayAndRemovePooledEffect();
 			}
 			

@@ -108,7 +108,7 @@ public class DashGesture : MonoBehaviour {
                     Vector3 traceStartVP = mainCam.camera.WorldToViewportPoint(player.transform.position);
                         
                     Vector2 fingerPosFlipped = new Vector2(e.mousePosition.x, Screen.height - e.mousePosition.y);
-                    Vector3 projectedVec = mainCam.camera.ScreenToViewportPoint((Vector3)fingerPosFlipped);
+                    Vector3 projectedVec = mainCam.camera.ScreenToViewportPoint(fingerPosFlipped);
                         
                     CreateDash(projectedVec, traceStartVP);
                 }
@@ -119,7 +119,7 @@ public class DashGesture : MonoBehaviour {
                     Vector3 traceStartVP = mainCam.camera.WorldToViewportPoint(player.transform.position);
                     
                     Vector2 fingerPosFlipped = new Vector2(e.mousePosition.x, Screen.height - e.mousePosition.y);
-                    Vector3 projectedVec = mainCam.camera.ScreenToViewportPoint((Vector3)fingerPosFlipped);
+                    Vector3 projectedVec = mainCam.camera.ScreenToViewportPoint(fingerPosFlipped);
                     
                     CreateDash(projectedVec, traceStartVP);
                 }

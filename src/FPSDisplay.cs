@@ -185,7 +185,7 @@ public class FPSDisplay : MonoBehaviour
 
             // col only changes once the target drifts more than deltaTime away in RGBA distance,
             // and then it lands deltaTime short of the target.
-            col = (Color) Vector4.MoveTowards (idealCol, col, deltaTime);
+            col = Vector4.MoveTowards (idealCol, col, deltaTime);
             text.color = col;
             // av is a string, so only the width of 4 applies to it, not F3.
             text.text = string.Format("FPS: {0,4:F3}\nAVRG: {1,4:F3}", fps, av);

@@ -112,7 +112,7 @@ public class TextModel : MonoBehaviour {
 	}
 
     internal string GetRandomFlagMessage() {
-        FlagsCopyVO[] array = _flagsCopy.Keys.Cast<FlagsCopyVO>().OrderBy(n => _flagsCopy[n]).ToArray();
+        FlagsCopyVO[] array = _flagsCopy.Keys.OrderBy(n => _flagsCopy[n]).ToArray();
         float toN = UnityEngine.Random.Range(0.0f, 1.0f);
         toN = (Mathf.Pow(toN, 2));
         int rand = Mathf.Min((int)(toN * array.Length), array.Length - 1);

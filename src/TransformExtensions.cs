@@ -20,7 +20,7 @@ public static class TransformExtensions
 			currentTransform = currentTransform.FindChild( transName );
 		}
 
-		return (T)currentTransform.GetComponent<T>();
+		return currentTransform.GetComponent<T>();
 	}
 
 
