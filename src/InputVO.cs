@@ -48,12 +48,12 @@ public class InputVO : System.ICloneable {
 
     public static InputID TouchIDToInputID(int fingerID)
     {
-        return (InputID)(fingerID + 8);
+        return (InputID)(fingerID + (int)InputID.Touch0);
     }
 
     public static InputID MouseButtonToInputID(int MouseButtonNumber)
     {
-        return (InputID)(MouseButtonNumber + 1);
+        return (InputID)(MouseButtonNumber + (int)InputID.Mouse0);
     }
 
     public override string ToString()
@@ -63,18 +63,18 @@ public class InputVO : System.ICloneable {
 
     public static bool IsTouchID(InputID fingerID)
     {
-        return (int)fingerID >= 8 && (int)fingerID <= 17;
+        return fingerID >= InputID.Touch0 && fingerID <= InputID.Touch9;
     }
     public static bool IsMouseID(InputID mouseID)
     {
-        return (int)mouseID >= 1 && (int)mouseID <= 7;
+        return mouseID >= InputID.Mouse0 && mouseID <= InputID.Mouse7;
     }
     public bool IsMouse()
     {
-        return (int)inputID >= 0 && (int)inputID <= 7;
+        return inputID >= InputID.None && inputID <= InputID.Mouse7;
     }
     public bool IsTouch()
     {
-        return (int)inputID >= 8 && (int)inputID <= 17;
+        return inputID >= InputID.Touch0 && inputID <= InputID.Touch9;
     }
 }
