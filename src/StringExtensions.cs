@@ -78,7 +78,7 @@ public static class StringExtensions {
 		// page, and each line is trimmed and ends with a newline.
 		string[] stringArray = message.Split( pageSplitString, StringSplitOptions.RemoveEmptyEntries );
 		foreach( string pageOfText in stringArray ) {
-			string[] stringArray2 = LineBreaks( pageOfText, 55 ).Split( stringSeperators, StringSplitOptions.RemoveEmptyEntries );
+			string[] stringArray2 = LineBreaks( pageOfText, Config.CUTSCENE_LINE_LENGTH ).Split( stringSeperators, StringSplitOptions.RemoveEmptyEntries );
 
 			CurrentLine = 0;
 			for( int i = 0; i < stringArray2.Length; i++ ) {

@@ -163,7 +163,7 @@ public class TextModel : MonoBehaviour {
 		for (int b = 1; b < grid.GetLength(1) - 1; b++){
 			string copy;
             copy = grid[0, b];
-			copy = copy.LineBreaks(55);
+			copy = copy.LineBreaks(Config.CUTSCENE_LINE_LENGTH);
             array.Add(copy);
 		}
 		_introCopy = array.ToArray();
@@ -175,11 +175,11 @@ public class TextModel : MonoBehaviour {
 		for (int b = 1; b < grid.GetLength(1) - 1; b++){
 			TutorialCopyVO vo = new TutorialCopyVO();
 			vo.copy = grid[0,b];
-            vo.copy = vo.copy.LineBreaks(50);
+            vo.copy = vo.copy.LineBreaks(Config.TUTORIAL_LINE_LENGTH);
 			vo.fail = grid[1,b];
-            vo.fail = vo.fail.LineBreaks(50);
+            vo.fail = vo.fail.LineBreaks(Config.TUTORIAL_LINE_LENGTH);
             vo.mobileCopy = grid[3, b];
-            vo.mobileCopy = vo.mobileCopy.LineBreaks(50);
+            vo.mobileCopy = vo.mobileCopy.LineBreaks(Config.TUTORIAL_LINE_LENGTH);
 			_tutorialCopy[b-1] = vo;
 		}
 	}
@@ -201,7 +201,7 @@ public class TextModel : MonoBehaviour {
                     grid[i + 1, b] = string.Empty;
                 }
 
-                vo.copy[i] = grid[i + 1, b].PageBreaks(4);                
+                vo.copy[i] = grid[i + 1, b].PageBreaks(Config.CUTSCENE_PAGE_LENGTH);                
             }
 
             _overwhelmedCopy.Add(vo.key, vo);
@@ -217,8 +217,8 @@ public class TextModel : MonoBehaviour {
 			PowerCopyVO vo = new PowerCopyVO();
 			vo.key = grid[0,b];
 			vo.name = grid[1,b];
-            vo.copy = grid[2, b].LineBreaks(50).PageBreaks(4);
-            vo.description = grid[3, b].LineBreaks(50);
+            vo.copy = grid[2, b].LineBreaks(Config.POWERS_LINE_LENGTH).PageBreaks(4);
+            vo.description = grid[3, b].LineBreaks(Config.POWERS_LINE_LENGTH);
 			_powersCopy.Add(vo.key, vo);
 		}
 	}
@@ -231,8 +231,8 @@ public class TextModel : MonoBehaviour {
 			LevelCopyVO vo = new LevelCopyVO();
 			vo.key = grid[0,b];
 			vo.name = grid[1,b];
-			vo.completeCopy = grid[2,b].PageBreaks(4);
-			vo.perfectCopy = grid[3,b].PageBreaks (4);
+			vo.completeCopy = grid[2,b].PageBreaks(Config.CUTSCENE_PAGE_LENGTH);
+			vo.perfectCopy = grid[3,b].PageBreaks (Config.CUTSCENE_PAGE_LENGTH);
             _levelsCopy.Add(vo.key, vo);
 		}
 	}
@@ -256,7 +256,7 @@ public class TextModel : MonoBehaviour {
         _flagsCopy = new Dictionary<FlagsCopyVO, int>();
         for (int b = 0; b < grid.GetLength(1) - 1; b++) {
             FlagsCopyVO vo = new FlagsCopyVO();
-            vo.adviceText = grid[0, b].LineBreaks(50);
+            vo.adviceText = grid[0, b].LineBreaks(Config.FLAGS_MESSAGE_LINE_LENGTH);
             _flagsCopy.Add(vo, 0);
         }
 
