@@ -134,12 +134,12 @@ public class FPSDisplay : MonoBehaviour
             // At the last entry the clamp returns the same index, so the modes match and nothing is
             // set.
             resIndex = Mathf.Clamp (resIndex + 1, 0, count - 1);
-            Resolution lowRes = supportedResolutions[resIndex];
-            if (currentRes.width != lowRes.width
-                    || currentRes.height != lowRes.height || currentRes.refreshRate != lowRes.refreshRate)
+            Resolution highRes = supportedResolutions[resIndex];
+            if (currentRes.width != highRes.width
+                    || currentRes.height != highRes.height || currentRes.refreshRate != highRes.refreshRate)
             {
-                Debug.Log (string.Format("Resolution increased: Width: {0}, Height: {1}, Hz: {2}", lowRes.width, lowRes.height, lowRes.refreshRate));
-                Screen.SetResolution (lowRes.width, lowRes.height, true, lowRes.refreshRate);
+                Debug.Log (string.Format("Resolution increased: Width: {0}, Height: {1}, Hz: {2}", highRes.width, highRes.height, highRes.refreshRate));
+                Screen.SetResolution (highRes.width, highRes.height, true, highRes.refreshRate);
                 sampleDeltas.Clear ();
             }
         }

@@ -24,8 +24,8 @@ public class InputManager : MonoBehaviour {
         Vector2 fixedPos = e.position;
         fixedPos = new Vector2(fixedPos.x, cam.pixelHeight - fixedPos.y);
         RaycastHit hitInfo;
-        Ray ray2 = cam.ScreenPointToRay(fixedPos);
-        if (Physics.Raycast(ray2, out hitInfo, cam.farClipPlane, inputLayerMask))
+        Ray ray = cam.ScreenPointToRay(fixedPos);
+        if (Physics.Raycast(ray, out hitInfo, cam.farClipPlane, inputLayerMask))
         {
             e.target = hitInfo.collider.GetComponent<AbstractInput>();
             if (e.target == null) Debug.Log("Target does not exist on '" + hitInfo.collider.gameObject.name + "'");

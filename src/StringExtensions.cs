@@ -76,13 +76,13 @@ public static class StringExtensions {
 		string[] pageSplitString = new string[] { "[p]" };
 		// Empty parts and, after wrapping, empty lines are dropped; every [p] part starts a new
 		// page, and each line is trimmed and ends with a newline.
-		string[] stringArray = message.Split( pageSplitString, StringSplitOptions.RemoveEmptyEntries );
-		foreach( string pageOfText in stringArray ) {
-			string[] stringArray2 = LineBreaks( pageOfText, Config.CUTSCENE_LINE_LENGTH ).Split( stringSeperators, StringSplitOptions.RemoveEmptyEntries );
+		string[] pageTexts = message.Split( pageSplitString, StringSplitOptions.RemoveEmptyEntries );
+		foreach( string pageOfText in pageTexts ) {
+			string[] textLines = LineBreaks( pageOfText, Config.CUTSCENE_LINE_LENGTH ).Split( stringSeperators, StringSplitOptions.RemoveEmptyEntries );
 
 			CurrentLine = 0;
-			for( int i = 0; i < stringArray2.Length; i++ ) {
-				string textLine = stringArray2[i];
+			for( int i = 0; i < textLines.Length; i++ ) {
+				string textLine = textLines[i];
 
 				if( CurrentLine == 0 ) {
 					thePages.Add( string.Empty );

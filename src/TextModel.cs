@@ -112,12 +112,12 @@ public class TextModel : MonoBehaviour {
 	}
 
     internal string GetRandomFlagMessage() {
-        FlagsCopyVO[] array = _flagsCopy.Keys.OrderBy(n => _flagsCopy[n]).ToArray();
+        FlagsCopyVO[] flags = _flagsCopy.Keys.OrderBy(n => _flagsCopy[n]).ToArray();
         float toN = UnityEngine.Random.Range(0.0f, 1.0f);
         toN = (Mathf.Pow(toN, 2));
-        int rand = Mathf.Min((int)(toN * array.Length), array.Length - 1);
-        _flagsCopy[array[rand]]++;
-        return array[rand].adviceText;
+        int rand = Mathf.Min((int)(toN * flags.Length), flags.Length - 1);
+        _flagsCopy[flags[rand]]++;
+        return flags[rand].adviceText;
     }
 
     public string GetEnemyName(MobDirector.EnemyType enemyType) {
@@ -159,14 +159,14 @@ public class TextModel : MonoBehaviour {
     private void SetupIntroCopy(string data){
         string[,] grid = CSVReader.SplitCsvGrid(data);
                 
-        List<string> array = new List<string>();
+        List<string> pages = new List<string>();
 		for (int b = 1; b < grid.GetLength(1) - 1; b++){
 			string copy;
             copy = grid[0, b];
 			copy = copy.LineBreaks(Config.CUTSCENE_LINE_LENGTH);
-            array.Add(copy);
+            pages.Add(copy);
 		}
-		_introCopy = array.ToArray();
+		_introCopy = pages.ToArray();
 	}	
 	
 	private void SetupTutorialCopy(string data){
