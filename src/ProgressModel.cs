@@ -159,14 +159,12 @@ public class ProgressModel : MonoBehaviour {
     }
 
     public int GetNumDashPrivileges() {
-        int value = PlayerPrefs.GetInt(DASH_PRIVILEGES);
-        return value;
+        return PlayerPrefs.GetInt(DASH_PRIVILEGES);
     }
 
     //There will be many times that an dent may be called... maybe? so have it increment lets us make less errors with if null checks and setting it to 1 or increasing 1. it'll be increasing it each time called
     public void IncrementNumDashPrivileges() {
         PlayerPrefs.SetInt(DASH_PRIVILEGES, PlayerPrefs.GetInt(DASH_PRIVILEGES) + 1);
-        int value = PlayerPrefs.GetInt(DASH_PRIVILEGES);
         PlayerPrefs.Save();
     }
 
