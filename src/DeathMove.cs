@@ -18,7 +18,7 @@ public class DeathMove : KnockBackMove
         float skidDuration = skidFraction * MoveDuration;
         float getUpDuration = getUpFraction * MoveDuration;
 
-        Vector3 bulletForward = ((Component)(object)damageFrom).transform.forward;
+        Vector3 bulletForward = damageFrom.transform.forward;
 
         float distance = damageFrom.knockBackDistance / player.rigidbody.mass;
         Vector3 hitPosition = (player.transform.position + bulletForward* distance).FlatY();
@@ -26,7 +26,7 @@ public class DeathMove : KnockBackMove
         float skidBackDistance = (skidBackDistanceFraction * damageFrom.knockBackDistance + damageFrom.knockBackDistance) / player.rigidbody.mass;
         Vector3 inAirPosition = Vector3.Lerp(player.transform.position, hitPosition,0.6f)+Vector3.up * knockBackHeight;
         Vector3 getUpPosition = (player.transform.position+bulletForward*skidBackDistance).FlatY();
-        ((Component)(object)player).gameObject.RotateTo(Quaternion.LookRotation(-bulletForward, Vector3.up).eulerAngles, Mathf.Min(MoveDuration*0.5f,0.35f), 0, iTween.EaseType.linear);
+        player.gameObject.RotateTo(Quaternion.LookRotation(-bulletForward, Vector3.up).eulerAngles, Mathf.Min(MoveDuration*0.5f,0.35f), 0, iTween.EaseType.linear);
         Vector3[] onlyInAirPath = {
                                                       player.transform.position.FlatY(),
                                                       inAirPosition, hitPosition

@@ -34,7 +34,7 @@ public class IceApeEscape : BaseMove
     public override void BeginMove(Player player)
     {
 
-        GameObject monkey = ObjectPoolManager.createPooled(monkeyPrefab.gameObject, ((Component)Player.player).transform.position.FlatY(), ((Component)Player.player).transform.rotation);
+        GameObject monkey = ObjectPoolManager.createPooled(monkeyPrefab.gameObject, Player.player.transform.position.FlatY(), Player.player.transform.rotation);
         Player._monkey = monkey.GetComponent<DecoyMonkey>();
         base.BeginMove(player);
    
@@ -64,7 +64,7 @@ public class IceApeEscape : BaseMove
     internal IEnumerator KnockBackBaddies()
     {
 
-       base.gameObject.MoveBy(UnityEngine.Random.onUnitSphere.FlatY().normalized*2f, 0.5f, 0.2f, iTween.EaseType.easeInOutCubic);
+       gameObject.MoveBy(UnityEngine.Random.onUnitSphere.FlatY().normalized*2f, 0.5f, 0.2f, iTween.EaseType.easeInOutCubic);
 
         yield return new WaitForFixedUpdate();
         yield return new WaitForFixedUpdate();

@@ -52,7 +52,7 @@ public class KnockBackMove : BaseMove
         base.BeginMove(player);
         float velocityFraction = 1f;
 
-        Vector3 bulletForward = ((Component)(object)damageFrom).transform.forward;
+        Vector3 bulletForward = damageFrom.transform.forward;
 
         float skidBackDistance = (skidBackDistanceFraction * damageFrom.knockBackDistance + damageFrom.knockBackDistance) / player.rigidbody.mass;
         Vector3 getUpPosition = (player.rigidbody.position + bulletForward*skidBackDistance).FlatY();
