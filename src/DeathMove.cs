@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System;
 using UnityEngine;
 
 public class DeathMove : KnockBackMove
@@ -11,8 +10,8 @@ public class DeathMove : KnockBackMove
         MoveDuration = damageFrom.knockBackDuration / player.rigidbody.mass;
         
         
-        InvokeManager.Remove(new Action(CompletedMove));
-        InvokeManager.Add(new Action(CompletedMove), MoveDuration);
+        InvokeManager.Remove(CompletedMove);
+        InvokeManager.Add(CompletedMove, MoveDuration);
 
         float inAirDuration = inAirFraction * MoveDuration;
         float skidDuration = skidFraction * MoveDuration;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System;
 using UnityEngine;
 
 public class KnockBackMove : BaseMove
@@ -71,8 +70,8 @@ public class KnockBackMove : BaseMove
         float getUpDuration = getUpFraction * MoveDuration;
         
         
-        InvokeManager.Remove(new Action(CompletedMove));
-        InvokeManager.Add(new Action(CompletedMove), MoveDuration);
+        InvokeManager.Remove(CompletedMove);
+        InvokeManager.Add(CompletedMove, MoveDuration);
 
 
         float distance = damageFrom.knockBackDistance / player.rigidbody.mass;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 public class PlayerWinMove : BaseMove 
 {
@@ -18,7 +17,7 @@ public class PlayerWinMove : BaseMove
         player.transform.localRotation = Quaternion.identity;
         player.Model.transform.localRotation = Quaternion.identity;
         player.transform.LookAt(victoryBot.transform.position.FlatY());
-        InvokeManager.Add(new Action(PlayFlyingSound),2.5f);
+        InvokeManager.Add(PlayFlyingSound,2.5f);
         player.gameObject.MoveTo(victoryBot.transform.position.FlatY(),1.5f,2.5f,EaseType.easeInOutCubic);
         player.gameObject.MoveTo(
             victoryBot.transform.position.FlatY()+Vector3.up*50, 

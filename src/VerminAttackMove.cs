@@ -25,7 +25,7 @@ public class VerminAttackMove : BaseMove {
         player.Model.RotateBy(Vector3.right*0.5f,burrowTime*0.5f,0.0f,EaseType.linear);
         player.gameObject.MoveTo(player.transform.position.FlatY()+Vector3.down*3,burrowTime*0.5f,burrowTime*0.5f,EaseType.easeInCubic);
         player.Model.RotateBy(Vector3.up*3,burrowTime*0.5f,burrowTime*0.5f,EaseType.easeInCubic);
-        InvokeManager.Add(new System.Action(PauseAfterDigging),burrowTime);
+        InvokeManager.Add(PauseAfterDigging,burrowTime);
     }
 
     private void PauseAfterDigging()
@@ -35,7 +35,7 @@ public class VerminAttackMove : BaseMove {
 
     protected override void CompletedMove()
     {
-        InvokeManager.Remove(new System.Action(PauseAfterDigging));
+        InvokeManager.Remove(PauseAfterDigging);
         base.CompletedMove();
         ObjectPoolManager.createPooled(ExitStrategy.gameObject,transform.position.FlatY(),Quaternion.identity);
     }
@@ -58,7 +58,7 @@ public class VerminAttackMove : BaseMove {
     {
         iTween.Stop(Player.player.gameObject);
         iTween.Stop(Player.player.Model);
-        InvokeManager.Remove(new System.Action(PauseAfterDigging));
+        InvokeManager.Remove(PauseAfterDigging);
         Debug.Log("Vermin got superceded");
         SlowMo.StopSlow();
         return true;
