@@ -120,7 +120,7 @@ public class BaseUnit : Pawn
         if (IsAttacking() && FlockUnit.IsInAFlock() && !FlockUnit.MyFlock.AttackInDirectionOfFlock() && LockOnAttackRotationSpeed > 0)
         {
             Vector3 ppos = Player.player.transform.position;
-            Quaternion look = Quaternion.LookRotation(Vector3Extensions.FlatY(ppos - transform.position), Vector3.up);
+            Quaternion look = Quaternion.LookRotation((ppos - transform.position).FlatY(), Vector3.up);
             transform.rotation = Quaternion.RotateTowards(transform.rotation, look, Time.fixedDeltaTime * LockOnAttackRotationSpeed);
         }
     }
@@ -129,8 +129,8 @@ public class BaseUnit : Pawn
     {
         if (IsAttacking())
         {
-            Vector3 modelPos = Vector3Extensions.FlatY(Model.transform.position) + Vector3.up;
-            Vector3 myPos = Vector3Extensions.FlatY(transform.position) + Vector3.up;
+            Vector3 modelPos = Model.transform.position.FlatY() + Vector3.up;
+            Vector3 myPos = transform.position.FlatY() + Vector3.up;
             Vector3 dirTowardPlayerModel = modelPos - myPos;
             float distToPlayerModel = dirTowardPlayerModel.magnitude;
 
@@ -152,7 +152,7 @@ public class BaseUnit : Pawn
 
         if (MobDirector.allActiveEnemies.Count == 0)
         {
-            transform.rotation = Quaternion.LookRotation(Vector3Extensions.FlatY(transform.position + Random.onUnitSphere * 0.5f - Player.player.transform.position).normalized, Vector3.up);
+            transform.rotation = Quaternion.LookRotation((transform.position + Random.onUnitSphere * 0.5f - Player.player.transform.position).FlatY().normalized, Vector3.up);
         }
         DoSpawnInEffect();
 
@@ -287,7 +287,7 @@ public class BaseUnit : Pawn
             AttackToken attackOnMeMarker = mStackOfAttacksOnMe[i];
             OnClearedAttackMarker(attackOnMeMarker);
         }
-        Vector3 dirBackAway = Vector3Extensions.FlatY(Model.transform.position - _player.transform.position).normalized;
+        Vector3 dirBackAway = (Model.transform.position - _player.transform.position).FlatY().normalized;
         Vector3 target = Model.transform.position + (Vector3.up + dirBackAway) * 5f;
 
         RaycastHit hit;
@@ -475,12 +475,12 @@ public class BaseUnit : Pawn
                 flockCenter += flockMates[i].transform.position;
             }
             flockCenter /= numISee;
-            transform.rotation = Quaternion.LookRotation(Vector3Extensions.FlatY(Player.MonkeyOrPlayer.position - flockCenter), Vector3.up);
+            transform.rotation = Quaternion.LookRotation((Player.MonkeyOrPlayer.position - flockCenter).FlatY(), Vector3.up);
         }
         else if (Player.player.IsFrozen() || !(this is IceApe))
         {
             Vector3 playerPos = Player.MonkeyOrPlayer.position;
-            transform.rotation = Quaternion.LookRotation(Vector3Extensions.FlatY(playerPos - transform.position), Vector3.up);
+            transform.rotation = Quaternion.LookRotation((playerPos - transform.position).FlatY(), Vector3.up);
         }
         FlockUnit.PauseFormingUpMovement();
         InvokeManager.Add(InterruptAttack, attackDur); //should make us leave slots anyway if we screw up
@@ -567,8 +567,8 @@ public class BaseUnit : Pawn
         {
             Messenger<EnemyEvents, BaseUnit>.postMessage(EnemyEvents.OnEnemyEndRecovery, this);
             InvokeManager.Remove(InterruptAttack);
-            Debug.DrawLine(transform.position, Vector3Extensions.FlatY(transform.TransformPoint(Model.transform.localPosition)), Color.gray, 5f);
-            transform.position = Vector3Extensions.FlatY(Model.transform.position);
+            Debug.DrawLine(transform.position, transform.TransformPoint(Model.transform.localPosition).FlatY(), Color.gray, 5f);
+            transform.position = Model.transform.position.FlatY();
             _anim[_anim.clip.name].time = 0f;
             _anim.Sample();
             _anim.Stop();
@@ -708,7 +708,7 @@ public class BaseUnit : Pawn
         if (!Player.player.IsDead() && !IsDead() && _numTargetsOnMe < health.GetHealth() && _player.CanChain() && !_player.IsVerminBurrowing())
         {
             AttackToken attackMark = ObjectPoolManager.createPooled(AttackMarker.gameObject,
-                           Vector3Extensions.FlatY(Model.transform.position), Quaternion.LookRotation(transform.forward, Vector3.up)).GetComponent<AttackToken>();
+                           Model.transform.position.FlatY(), Quaternion.LookRotation(transform.forward, Vector3.up)).GetComponent<AttackToken>();
             attackMark.SetTarget(this);
             mStackOfAttacksOnMe.PushFront(attackMark);
 
@@ -731,7 +731,7 @@ public class BaseUnit : Pawn
         const float mult = 1.5f;
         for (int i = 0; i < mStackOfAttacksOnMe.Count; ++i)
         {
-            Vector3 scaleVec = Vector3Extensions.FlatY(Vector3.one * mult * Mathf.Pow(mult, i + 1));
+            Vector3 scaleVec = (Vector3.one * mult * Mathf.Pow(mult, i + 1)).FlatY();
             scaleVec += Vector3.up;
             mStackOfAttacksOnMe[i].gameObject.transform.localScale = scaleVec;
         }

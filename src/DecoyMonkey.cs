@@ -33,10 +33,10 @@ public class DecoyMonkey : MonoBehaviour {
         InvokeManager.Add(FadeOut, DecoyDuration);
 
         iTween.Init(gameObject);
-        iTweenExtensions.RotateBy(gameObject, Vector3.up * 2.0f, 0.9f, 0.0f, EaseType.easeInOutCubic);
-        iTweenExtensions.MoveBy(gameObject, transform.forward * 4.0f, 0.9f, 0.0f, EaseType.easeInOutCubic);
+        gameObject.RotateBy(Vector3.up * 2.0f, 0.9f, 0.0f, EaseType.easeInOutCubic);
+        gameObject.MoveBy(transform.forward * 4.0f, 0.9f, 0.0f, EaseType.easeInOutCubic);
         
-        iTweenExtensions.RotateBy(gameObject, Vector3.up * 2.0f, DecoyDuration-0.9f, 0.9f, EaseType.linear);
+        gameObject.RotateBy(Vector3.up * 2.0f, DecoyDuration-0.9f, 0.9f, EaseType.linear);
     }
 
     IEnumerator PlayAnim(){
@@ -64,7 +64,7 @@ public class DecoyMonkey : MonoBehaviour {
         InvokeManager.Add(ClearOut, 1.7f);
         
         anim[anim.clip.name].speed *=0.5f;
-        iTweenExtensions.ScaleTo(gameObject, (Vector3.one).FlatY() + Vector3.up*0.2f, 1.6f, 0, EaseType.easeInOutQuart);
+        gameObject.ScaleTo((Vector3.one).FlatY() + Vector3.up*0.2f, 1.6f, 0, EaseType.easeInOutQuart);
     }
 
     void OnReset() {
