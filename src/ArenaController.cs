@@ -106,10 +106,10 @@ public class ArenaController : MonoBehaviour
 	}
 	
 
-	public void GotoLevel(ArenaNumber num)
+	public void GotoLevel(ArenaNumber level)
 	{
 		PreviousLevel = CurrentLevel;
-		CurrentLevel = num;
+		CurrentLevel = level;
 	}
 
 	void OnShowStart(bool animate)

@@ -390,7 +390,7 @@ public class GamePlayCamera : MonoBehaviour {
     void OnSpecialStarted(StylesUnlocks style)
     {
         Vector3 camOrigin = Player.player.Model.transform.position;
-        Vector3 TargettargetPosition = transform.position - camOrigin;
+        Vector3 cameraOffset = transform.position - camOrigin;
         float distanceMul = 1.5f;
 
         switch (style)
@@ -419,7 +419,7 @@ public class GamePlayCamera : MonoBehaviour {
         }
         
 
-        transform.position = camOrigin + TargettargetPosition.normalized * TargettargetPosition.magnitude * distanceMul;
+        transform.position = camOrigin + cameraOffset.normalized * cameraOffset.magnitude * distanceMul;
         transform.rotation = Quaternion.LookRotation(camOrigin - transform.position, Vector3.up);
 
 		StartCoroutine("DelayedShowHintText", style);

@@ -482,10 +482,10 @@ public class Player : Pawn
         return verbs;
     }
 
-    public bool IsEnemyInRange(BaseUnit par1)
+    public bool IsEnemyInRange(BaseUnit enemy)
     {
         attackMan = attackMan ?? GetComponent<AIAttackManager>();
-        return attackMan.ContainsEnemy(par1);
+        return attackMan.ContainsEnemy(enemy);
     }
 
     public bool IsRecoveringAttack()
@@ -664,20 +664,20 @@ public class Player : Pawn
         List<BaseMove> recoveries = new List<BaseMove>(movementStack.Cast<BaseMove>().Where(n => n as AttackRecoveryTarget != null).ToArray());
 
         float dur = 0f;
-        int num = tokens.Count;
-        for (int i = 0; i < num; ++i)
+        int count = tokens.Count;
+        for (int i = 0; i < count; ++i)
         {
             dur += tokens[i].MoveDuration;
         }
 
-        num = attacks.Count;
-        for (int i = 0; i < num; ++i)
+        count = attacks.Count;
+        for (int i = 0; i < count; ++i)
         {
             dur += attacks[i].MoveDuration;
         }
 
-        num = recoveries.Count;
-        for (int i = 0; i < num; ++i)
+        count = recoveries.Count;
+        for (int i = 0; i < count; ++i)
         {
             dur += recoveries[i].MoveDuration;
         }
@@ -788,8 +788,8 @@ public class Player : Pawn
         // rotate if a nearby guy is nearby(ish)
         if (MobDirector.allActiveEnemies.Peek() != null)
         {
-            Vector3 targetDir = MobDirector.allActiveEnemies.Peek().Model.transform.position;
-            Vector3 dirToTarget = (targetDir - Model.transform.position).FlatY();
+            Vector3 targetPos = MobDirector.allActiveEnemies.Peek().Model.transform.position;
+            Vector3 dirToTarget = (targetPos - Model.transform.position).FlatY();
             if (dirToTarget.magnitude > 2f)
             {
                 iTween.RotateUpdate(this.gameObject, Quaternion.LookRotation(dirToTarget, Vector3.up).eulerAngles, 2f);

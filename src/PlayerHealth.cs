@@ -19,12 +19,12 @@ public class PlayerHealth : Health
 		base.Hurt(damage);
 		if(!Player.player.IsKnockedBack())
 		{
-			KnockBackMove tmp = KnockBackPrefab;
+			KnockBackMove prefab = KnockBackPrefab;
 			if(health == 0)
 			{
-				tmp = DeathKnockBackPrefab;
+				prefab = DeathKnockBackPrefab;
 			}
-			KnockBackMove knockBackAction = ObjectPoolManager.createPooled(tmp.gameObject,transform.position,transform.rotation).GetComponent<KnockBackMove>();
+			KnockBackMove knockBackAction = ObjectPoolManager.createPooled(prefab.gameObject,transform.position,transform.rotation).GetComponent<KnockBackMove>();
 			
 			knockBackAction.SetDamageTakenFrom(damage);
 			Messenger<CombatEvents, BaseMove>.postMessage(CombatEvents.OnVerbQueued, knockBackAction);
