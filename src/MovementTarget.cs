@@ -98,7 +98,7 @@ public class MovementTarget : BaseMove
 	{
 		if (_followInput.IsTouch())
 		{
-			int fingerId = (int)_followInput.inputID - 8;
+			int fingerId = (int)_followInput.inputID - (int)InputVO.InputID.Touch0;
 			for (int i = 0; i < Input.touchCount; i++)
 			{
 				Touch t = Input.GetTouch(i);

@@ -34,7 +34,7 @@ public class SlowMo : MonoBehaviour
     {
         InvokeManager.Remove(ResetTimeScale);
         Time.timeScale = fraction;
-        Time.fixedDeltaTime = Mathf.Max(0.016f*fraction, 1f/60f*fraction);
+        Time.fixedDeltaTime = Mathf.Max(0.016f*fraction, 1f/Config.PHYSICS_FRAME_RATE*fraction);
         InvokeManager.Add(ResetTimeScale, realTimeDuration, true);
     }
 
@@ -44,7 +44,7 @@ public class SlowMo : MonoBehaviour
         if (!MainGameScene.paused)
         {
             Time.timeScale = 1;
-            Time.fixedDeltaTime = 1f/60f;
+            Time.fixedDeltaTime = 1f/Config.PHYSICS_FRAME_RATE;
         }
     }
 
