@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 public class ScoreSystem : MonoBehaviour {
     public FlagPickup FlagPickupPrefab;
