@@ -47,7 +47,7 @@ public class AnimationEventsData : MonoBehaviour
     {
         // Returns the first matching HoldUp in list order, which may not be the nearest. With
         // HoldUps at 3.0 then 2.5 and time 2.0, it returns 3.0. With no match it returns 0.
-        var matchingEventData = (from animEvent in animEvents.Cast<AnimationEventData>()
+        var matchingEventData = (from animEvent in animEvents
                                  where animEvent.ownerAnim == clip.clip && animEvent.timeSignature >= clip.time && animEvent.eventName == "HoldUp"
                                  select animEvent).FirstOrDefault();
         if (matchingEventData == null)
@@ -62,7 +62,7 @@ public class AnimationEventsData : MonoBehaviour
     public float GetPrevHoldUpTimeForAnim(AnimationState clip)
     {
         // With HoldUps added at 1.0 then 1.5 and time 2.0, it returns 1.0 rather than 1.5.
-        var matchingEventData = (from animEvent in animEvents.Cast<AnimationEventData>()
+        var matchingEventData = (from animEvent in animEvents
                                  where animEvent.ownerAnim == clip.clip && animEvent.timeSignature < clip.time && animEvent.eventName == "HoldUp"
                                  select animEvent).FirstOrDefault();
         if (matchingEventData == null)

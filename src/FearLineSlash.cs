@@ -86,8 +86,8 @@ public class FearLineSlash : BaseMove
         yield return new WaitForFixedUpdate();
         
 
-        List<BaseUnit> allowedSlashEnemies = new List<BaseUnit>(enemiesInDashSpace.Cast<BaseUnit>().Where(n  => !n.IsDead() ));
-        List<BaseUnit> slashEnemies = new List<BaseUnit>(allowedSlashEnemies.Cast<BaseUnit>().OrderBy(n => 
+        List<BaseUnit> allowedSlashEnemies = new List<BaseUnit>(enemiesInDashSpace.Where(n  => !n.IsDead() ));
+        List<BaseUnit> slashEnemies = new List<BaseUnit>(allowedSlashEnemies.OrderBy(n => 
         Quaternion.LookRotation((n.transform.position - transform.position),Vector3.up).eulerAngles.y));
 
         int numBaddiesAtStart = slashEnemies.Count;

@@ -80,8 +80,8 @@ public class HowlerAttackMove : BaseMove
             enemy.InterruptAttack();
         }
 
-        List<BaseUnit> allowedSlashEnemies = new List<BaseUnit>(MobDirector.allActiveEnemies.Cast<BaseUnit>().Where(n => !n.IsDead() && !n.IsInKnockBack()));
-        List<BaseUnit> slashEnemies = new List<BaseUnit>(allowedSlashEnemies.Cast<BaseUnit>().OrderBy(n =>
+        List<BaseUnit> allowedSlashEnemies = new List<BaseUnit>(MobDirector.allActiveEnemies.Where(n => !n.IsDead() && !n.IsInKnockBack()));
+        List<BaseUnit> slashEnemies = new List<BaseUnit>(allowedSlashEnemies.OrderBy(n =>
         (n.transform.position - transform.position).magnitude));
 
         int numBaddiesAtStart = slashEnemies.Count;

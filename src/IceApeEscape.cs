@@ -73,8 +73,8 @@ public class IceApeEscape : BaseMove
             enemy.InterruptAttack();
         }
 
-        List<BaseUnit> allowedSlashEnemies = new List<BaseUnit>(enemiesInDashSpace.Cast<BaseUnit>().Where(n => !n.IsDead() && !n.IsInKnockBack()));
-        List<BaseUnit> slashEnemies = new List<BaseUnit>(allowedSlashEnemies.Cast<BaseUnit>().OrderBy(n => 
+        List<BaseUnit> allowedSlashEnemies = new List<BaseUnit>(enemiesInDashSpace.Where(n => !n.IsDead() && !n.IsInKnockBack()));
+        List<BaseUnit> slashEnemies = new List<BaseUnit>(allowedSlashEnemies.OrderBy(n => 
         Quaternion.LookRotation((n.transform.position - transform.position), Vector3.up).eulerAngles.y));
 
         int numBaddiesAtStart = slashEnemies.Count;

@@ -440,14 +440,14 @@ public class Player : Pawn
 
     public bool CanPunchSlowdown()
     {
-        int verbs = movementStack.Cast<BaseMove>().Where(n => n as AttackToken != null).ToArray().Length;
+        int verbs = movementStack.Where(n => n as AttackToken != null).ToArray().Length;
         bool canPunchSlow = (verbs == 0 && movementStack.PeekFront() != null && movementStack.PeekFront() as AttackTarget != null);
         return canPunchSlow;
     }
 
     public bool ForceRecovery()
     {
-        int verbs = movementStack.Cast<BaseMove>().Where(n => n as AttackToken != null).ToArray().Length;
+        int verbs = movementStack.Where(n => n as AttackToken != null).ToArray().Length;
         return (verbs > 1 || MobDirector.allActiveEnemies.Count == 0);
     }
 
@@ -470,7 +470,7 @@ public class Player : Pawn
 
     public int GetNumAttackTokens()
     {
-        int verbs = movementStack.Cast<BaseMove>().Where(n => n as AttackToken != null).ToArray().Length;
+        int verbs = movementStack.Where(n => n as AttackToken != null).ToArray().Length;
         return verbs;
     }
 
@@ -519,13 +519,13 @@ public class Player : Pawn
 
     public bool IsKnockedBack()
     {
-        int len = movementStack.Cast<BaseMove>().Where(n => n as KnockBackMove != null).ToArray().Length;
+        int len = movementStack.Where(n => n as KnockBackMove != null).ToArray().Length;
         return (len > 0);
     }
 
     public bool IsVerminBurrowing()
     {
-        int len = movementStack.Cast<BaseMove>().Where(n => n as VerminAttackMove != null).ToArray().Length;
+        int len = movementStack.Where(n => n as VerminAttackMove != null).ToArray().Length;
         return (len > 0);       
     }
 
@@ -541,13 +541,13 @@ public class Player : Pawn
 
     public bool CanDash()
     {
-        int dashies = movementStack.Cast<BaseMove>().Where(n => n as DashTarget != null).ToArray().Length;
+        int dashies = movementStack.Where(n => n as DashTarget != null).ToArray().Length;
         return this.health.CanBeHurt() && !IsDodging() && dashies < 2;
     }
 
     public bool CanChain()
     {
-        int numChains = movementStack.Cast<BaseMove>().Where(n => ((n as AttackToken != null) || (n as AttackTarget != null))).ToArray().Length;
+        int numChains = movementStack.Where(n => ((n as AttackToken != null) || (n as AttackTarget != null))).ToArray().Length;
         if (numChains < this.maxSimultaneousChainAttacks || numChains == 0)
         {
             return true;
@@ -557,7 +557,7 @@ public class Player : Pawn
 
     public bool IsLastHitInChain()
     {
-        int numChains = movementStack.Cast<BaseMove>().Where(n => ((n as AttackToken != null) || (n as AttackTarget != null))).ToArray().Length;
+        int numChains = movementStack.Where(n => ((n as AttackToken != null) || (n as AttackTarget != null))).ToArray().Length;
         // if you are the only attack item in the combo, then you are the last!
         if (numChains <= 1)
         {
@@ -659,9 +659,9 @@ public class Player : Pawn
    
     private float GetTotalAttackDurations()
     {
-        List<BaseMove> tokens = new List<BaseMove>(movementStack.Cast<BaseMove>().Where(n => n is AttackToken).ToArray());
-        List<BaseMove> attacks = new List<BaseMove>(movementStack.Cast<BaseMove>().Where(n => n as AttackTarget != null).ToArray());
-        List<BaseMove> recoveries = new List<BaseMove>(movementStack.Cast<BaseMove>().Where(n => n as AttackRecoveryTarget != null).ToArray());
+        List<BaseMove> tokens = new List<BaseMove>(movementStack.Where(n => n is AttackToken).ToArray());
+        List<BaseMove> attacks = new List<BaseMove>(movementStack.Where(n => n as AttackTarget != null).ToArray());
+        List<BaseMove> recoveries = new List<BaseMove>(movementStack.Where(n => n as AttackRecoveryTarget != null).ToArray());
 
         float dur = 0f;
         int count = tokens.Count;

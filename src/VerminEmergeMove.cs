@@ -93,11 +93,11 @@ public class VerminEmergeMove : BaseMove {
             yield return new WaitForFixedUpdate();
             _isAttackActive = true;
             var allowedSlashEnemies =
-            new List<BaseUnit>(from n in enemiesInDashSpace.Cast<BaseUnit>()
+            new List<BaseUnit>(from n in enemiesInDashSpace
                               where n.IsDead() == false
                               select n);
             var slashEnemies =
-                new List<BaseUnit>(from n in allowedSlashEnemies.Cast<BaseUnit>()
+                new List<BaseUnit>(from n in allowedSlashEnemies
                                  orderby (n.transform.position - transform.position).sqrMagnitude
                                  select n);
             for (int i = 0; i < slashEnemies.Count; ++i)
