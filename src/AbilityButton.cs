@@ -198,13 +198,13 @@ public class AbilityButton : Button
             !_isLocked)
         {
             Messenger<CombatEvents, StylesUnlocks>.postMessage(CombatEvents.OnSpecialStarted, styleAssociated);
-            iTweenExtensions.ScaleFrom(gameObject, Vector3.one * .8f, .25f, 0);   
+            gameObject.ScaleFrom(Vector3.one * .8f, .25f, 0);   
         }
         else
         {
             if(mainButtonSprite.renderer.enabled && !Player.player.IsDead())
             {
-                iTweenExtensions.ScaleFrom(gameObject, Vector3.one * .8f, .25f, 0);  
+                gameObject.ScaleFrom(Vector3.one * .8f, .25f, 0);  
             }
             if(NotReadyYetSound != null)
             {
@@ -297,7 +297,7 @@ public class AbilityButton : Button
         }         
         
         transform.localScale = Vector3.one;
-        iTweenExtensions.PunchScale(gameObject, Vector3.one * 1.5f, .25f, 0);
+        gameObject.PunchScale(Vector3.one * 1.5f, .25f, 0);
 
         _isActive = true;
  
@@ -349,7 +349,7 @@ public class AbilityButton : Button
             transform.rotation      = Quaternion.identity;
             transform.localScale    = Vector3.one;
 
-            iTweenExtensions.PunchScale(gameObject, Vector3Extensions.FlatZ(Vector3.one) * .5f, .75f, 0);
+            gameObject.PunchScale(Vector3.one.FlatZ() * .5f, .75f, 0);
             _bar.SetPositionByFraction(1);
             _bar.SetTargetPositionByFraction(1); 
         }
@@ -469,7 +469,7 @@ public class AbilityButton : Button
     {
         if(style == styleAssociated)
         {             
-            iTweenExtensions.ShakePosition(gameObject, Vector3.one * .0675f, .25f, 0);
+            gameObject.ShakePosition(Vector3.one * .0675f, .25f, 0);
         }
 
     }
@@ -516,7 +516,7 @@ public class AbilityButton : Button
         _clearSightBar.HideClearsight(); 
 
         transform.localScale = Vector3.one;
-        iTweenExtensions.PunchScale(gameObject, Vector3.one * 1, 1, 0);
+        gameObject.PunchScale(Vector3.one * 1, 1, 0);
         SoundEffects.Instance.PlayFX(SoundEffects.Instance.clearsightDocked);
     }
 
@@ -694,12 +694,12 @@ public class AbilityButton : Button
         GameObject particle = Instantiate(particles.gameObject, clearSightStartingPos + Vector3.forward, Quaternion.identity) as GameObject;        
         particle.GetComponent<TrailRenderer>().startWidth   = clearSightInc.styleOfClearSight == styleAssociated ?  2 * particles.GetComponent<TrailRenderer>().startWidth : particles.GetComponent<TrailRenderer>().startWidth ;  
         particle.gameObject.layer                           = LayerMask.NameToLayer("UI"); 
-        iTweenExtensions.MoveTo( particle.gameObject, path, clearSightMoveDuration, 0, EaseType.easeOutCubic);
+        particle.gameObject.MoveTo( path, clearSightMoveDuration, 0, EaseType.easeOutCubic);
 
         transform.localPosition = _localPositionAtStart;
         transform.rotation      = Quaternion.identity;
         transform.localScale    = Vector3.one;
-        iTweenExtensions.PunchScale(gameObject, Vector3Extensions.FlatZ(Vector3.one) * .5f, .75f, clearSightMoveDuration*.8f); 
+        gameObject.PunchScale(Vector3.one.FlatZ() * .5f, .75f, clearSightMoveDuration*.8f); 
 
         Destroy(particle.gameObject, clearSightMoveDuration + particles.GetComponent<TrailRenderer>().time); 
     }

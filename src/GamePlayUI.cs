@@ -63,7 +63,7 @@ public class GamePlayUI : MonoBehaviour {
 		float toOpacity = 0.5f;
 
 		timeFreezeBackDrop.material.color = specialBackgroundFadeColor;
-		iTweenExtensions.FadeTo(timeFreezeBackDrop.gameObject, toOpacity, 0.125f, 0f, true);
+		timeFreezeBackDrop.gameObject.FadeTo(toOpacity, 0.125f, 0f, true);
 
 	}
 
@@ -83,7 +83,7 @@ public class GamePlayUI : MonoBehaviour {
 			float toOpacity = Mathf.Lerp(0.2f, 0.5f, Player.player.GetCurrentChain()/10f);
 		
 			timeFreezeBackDrop.material.color = chainBackgroundFadeColor;
-			iTweenExtensions.FadeTo(timeFreezeBackDrop.gameObject, toOpacity, 0.125f, 0f, true);
+			timeFreezeBackDrop.gameObject.FadeTo(toOpacity, 0.125f, 0f, true);
 			
 			Messenger<CombatEvents, BaseMove>.addListener(CombatEvents.OnVerbInterrupted, OnVerbInterrupted);
 			Messenger<CombatEvents, BaseMove>.addListener(CombatEvents.OnVerbCompleted, OnVerbInterrupted);
@@ -114,7 +114,7 @@ public class GamePlayUI : MonoBehaviour {
 	IEnumerator FadeTimeFreezeOut() {
 		yield return null; //-- in case it was this verb that got interrupted (like finishing a dash)
 
-		iTweenExtensions.FadeTo(timeFreezeBackDrop.gameObject, 0f, 0.125f, 0f, true);
+		timeFreezeBackDrop.gameObject.FadeTo(0f, 0.125f, 0f, true);
 		
 		yield return new WaitForSeconds(0.125f);
 

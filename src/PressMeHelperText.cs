@@ -79,9 +79,9 @@ public class PressMeHelperText : MonoBehaviour {
 		
 		yield return new WaitForSeconds(5f);
 
-		iTweenExtensions.MoveBy(gameObject, Vector3.up * 0.05f, 0.25f, 0f, EaseType.easeOutCubic, LoopType.pingPong);
+		gameObject.MoveBy(Vector3.up * 0.05f, 0.25f, 0f, EaseType.easeOutCubic, LoopType.pingPong);
 		transform.rotation = Quaternion.Euler(0f, 0f, -18f);
-		iTweenExtensions.RotateTo(gameObject, Vector3.forward * 0.1f, 0.5f, 0f, EaseType.easeOutBack, LoopType.pingPong);
+		gameObject.RotateTo(Vector3.forward * 0.1f, 0.5f, 0f, EaseType.easeOutBack, LoopType.pingPong);
 
 		renderer.enabled = true;
 	}
